@@ -152,6 +152,9 @@ namespace BrineLia
 
             if (accept != null)
                 req.Accept = accept;
+            if (headerParams != null && headerParams.Any())
+                foreach (var h in headerParams)
+                    req.Headers.Add(h.Key, h.Value);
 
             // A body is written only for non-blank postParams, and a GET with a body is rejected.
             // ContentLength counts UTF-8 bytes, not characters, so "é" is 2.
@@ -163,17 +166,12 @@ namespace BrineLia
                     req.ContentType = contentType;
                 req.ContentLength = data.Length;
                 // GetRequestStream opens the connection, so network errors surface here rather
-                // than at GetResponse.
+                // than at GetResponse, and every header must be set before it.
                 using (Stream stream = req.GetRequestStream())
                 {
                     stream.Write(data, 0, data.Length);
                 }
             }
-            if (headerParams != null && headerParams.Any())
-                foreach (var h in headerParams)
-                    req.Headers.Add(h.Key, h.Value);
-            if (accept != null)
-                req.Accept = accept;
             return req;
         }
         public static string GetHTTPResponse(WebRequest request, out IEnumerable<KeyValuePair<string, string>> headers)

@@ -113,16 +113,16 @@ namespace VisualLibrary.Controls
             if (isInitBase)
             {
                 PropertyMetadata metadata =
-                FrameworkElement.DefaultStyleKeyProperty.GetMetadata(typeof(WizardPagesNavigatorControl));
+                FrameworkElement.DefaultStyleKeyProperty.GetMetadata(typeof(ConditionContentPresenter));
 
                 // The check guards OverrideMetadata, which WPF rejects when it is called a second
                 // time for the same type. Every instance after the first takes the skip path.
                 if (metadata.DefaultValue == null ||
-                     !metadata.DefaultValue.Equals(typeof(WizardPagesNavigatorControl)))
+                     !metadata.DefaultValue.Equals(typeof(ConditionContentPresenter)))
                 {
                     FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(
-                        typeof(WizardPagesNavigatorControl), new FrameworkPropertyMetadata(
-                                                                     typeof(WizardPagesNavigatorControl)));
+                        typeof(ConditionContentPresenter), new FrameworkPropertyMetadata(
+                                                                     typeof(ConditionContentPresenter)));
                 }
             }
         }

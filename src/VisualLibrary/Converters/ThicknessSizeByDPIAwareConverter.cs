@@ -16,9 +16,9 @@ namespace VisualLibrary.Converters
         #region IValueConverter Members
 
         /// <summary>
-        /// Scales a 96-DPI value up to device units by multiplying by DawHelper.PixelSize; a double
-        /// and a Thickness keep their type, while any other value whose text parses as a number
-        /// comes back as a double.
+        /// Turns device pixels into WPF units by multiplying by DawHelper.PixelSize (96 / DPI), so 1
+        /// becomes one device pixel; a double and a Thickness keep their type, while any other value
+        /// whose text parses as a number comes back as a double.
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
@@ -34,7 +34,7 @@ namespace VisualLibrary.Converters
                 {
                     // Умножаем полученное числовое значение на размер пикселя
                     value = ((double)value) * dawHelper.PixelSize;
-                    // If PixelSize is 1.25, a width of 100 comes back as 125.
+                    // At 120 DPI PixelSize is 0.8, so a width of 100 comes back as 80.
                     return value;
                 }
                 else if (value is System.Windows.Thickness)
@@ -53,7 +53,7 @@ namespace VisualLibrary.Converters
                     // parse falls through and is returned unchanged.
                     if (double.TryParse(value.ToString().Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator), out doubleValue))
                     {
-                        // A string "10" at PixelSize 1.5 becomes the double 15, not a string, so
+                        // A string "10" at PixelSize 0.5 becomes the double 5, not a string, so
                         // the target must accept a double.
                         doubleValue *= dawHelper.PixelSize;
                         return doubleValue;
@@ -83,9 +83,9 @@ namespace VisualLibrary.Converters
                 {
                     //Получаем помощника по получению DPI
                     DawHelper dawHelper = new DawHelper();
-                    //Вычисляем сниженное значение точности (Привадим к оригнальному размеру 96DPI)
+                    //Переводим единицы WPF обратно в пиксели устройства
                     tempValue /= dawHelper.PixelSize;
-                    // At PixelSize 1.25 a device value of 125 returns to 100.
+                    // At PixelSize 0.8 a value of 80 returns to 100 device pixels.
                     return tempValue;
                 }
             }

@@ -30,16 +30,16 @@ namespace VisualLibrary.Controls.Menu
             if (isInitBase)
             {
                 PropertyMetadata metadata = FrameworkElement.DefaultStyleKeyProperty.GetMetadata
-                        (typeof(GroupBoxExtControl));
+                        (typeof(MenuItemButton));
 
                 // Guard so that OverrideMetadata runs only once for the type. A repeated call
                 // would throw.
                 if (metadata.DefaultValue == null ||
-                    !metadata.DefaultValue.Equals(typeof(GroupBoxExtControl)))
+                    !metadata.DefaultValue.Equals(typeof(MenuItemButton)))
                 {
                     FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(
-                        typeof(GroupBoxExtControl),
-                        new FrameworkPropertyMetadata(typeof(GroupBoxExtControl)));
+                        typeof(MenuItemButton),
+                        new FrameworkPropertyMetadata(typeof(MenuItemButton)));
                 }
             }
 

@@ -258,16 +258,16 @@ namespace VisualLibrary.Controls.Menu
             if (isInitBase)
             {
                 PropertyMetadata metadata = FrameworkElement.DefaultStyleKeyProperty.GetMetadata
-                        (typeof(GroupBoxExtControl));
+                        (typeof(MenuItemClassic));
 
                 // Guard so that OverrideMetadata is not repeated for the same type, which WPF does
                 // not allow.
                 if (metadata.DefaultValue == null ||
-                    !metadata.DefaultValue.Equals(typeof(GroupBoxExtControl)))
+                    !metadata.DefaultValue.Equals(typeof(MenuItemClassic)))
                 {
                     FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(
-                        typeof(GroupBoxExtControl),
-                        new FrameworkPropertyMetadata(typeof(GroupBoxExtControl)));
+                        typeof(MenuItemClassic),
+                        new FrameworkPropertyMetadata(typeof(MenuItemClassic)));
                 }
             }
 

@@ -30,16 +30,16 @@ namespace VisualLibrary.Controls.Menu
             if (isInitBase)
             {
                 PropertyMetadata metadata = FrameworkElement.DefaultStyleKeyProperty.GetMetadata
-                        (typeof(GroupBoxExtControl));
+                        (typeof(MenuItemSeparator));
 
                 // Guard so that OverrideMetadata runs at most once for the type. A second call
                 // would throw.
                 if (metadata.DefaultValue == null ||
-                    !metadata.DefaultValue.Equals(typeof(GroupBoxExtControl)))
+                    !metadata.DefaultValue.Equals(typeof(MenuItemSeparator)))
                 {
                     FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(
-                        typeof(GroupBoxExtControl),
-                        new FrameworkPropertyMetadata(typeof(GroupBoxExtControl)));
+                        typeof(MenuItemSeparator),
+                        new FrameworkPropertyMetadata(typeof(MenuItemSeparator)));
                 }
             }
 

@@ -1,0 +1,7 @@
+namespace BrineLia
+{
+    public interface IWizardDisposable
+    {
+        bool IsDisposed { get; }
+    }
+}

@@ -1,0 +1,22 @@
+using Microsoft.Win32;
+
+namespace BrineLia
+{
+    public static class RegHelpers
+    {
+        /// <summary>
+        /// Reads a value under HKLM (localMachine) or HKCU at rootDir + regSubPath; isReg64 null takes
+        /// the default view, true or false the 64- or 32-bit one. True when the value exists.
+        /// </summary>
+        public static bool ReadRegistryValue(string rootDir, string regSubPath, string name, out object value, bool localMachine, bool? isReg64)
+        {
+            var view = isReg64 == null ? RegistryView.Default : isReg64.Value ? RegistryView.Registry64 : RegistryView.Registry32;
+            using (var hive = RegistryKey.OpenBaseKey(localMachine ? RegistryHive.LocalMachine : RegistryHive.CurrentUser, view))
+            using (var key = hive.OpenSubKey(rootDir + regSubPath))
+            {
+                value = key?.GetValue(name);
+            }
+            return value != null;
+        }
+    }
+}
