@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Security.AccessControl;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows;
 
@@ -58,8 +59,8 @@ namespace BrineLia
             // This throws if no event with this name exists yet. Only Synchronize is requested,
             // which is enough to wait on the event but not to set it.
             _outEvent = EventWaitHandle.OpenExisting(
-                _name,
-                EventWaitHandleRights.Synchronize); // событие должно быть создано EventWaitHandleHelper
+                @"Global\" + Regex.Replace(_name, @"[^\p{L}0-9]", ""),
+                EventWaitHandleRights.Synchronize); // событие должно быть создано EventWaitHandleHelper, под его именем
 
             // The thread is marked background so it does not keep the process alive. The callback
             // runs on this STA thread, not on the caller's thread.

@@ -262,7 +262,7 @@ namespace VisualLibrary
 					if (image.BitmapSrc != null)
 						image.BitmapSrc.Dispose();
 
-					image.BitmapSrc = (image.IsEnabled && !image.IsGrayScale) ? bitmapFramework.CloneUnsafe() : bitmapFramework.ToGrayScaleUnsafe();
+					image.BitmapSrc = (image.IsEnabled && !image.IsGrayScale) ? bitmapFramework.CloneKernel() : bitmapFramework.ToGrayscaleManaged();
 					// A multi-frame bitmap is re-encoded as GIF so WPF can decode its frames
 					// separately.
 					if (bitmapFramework.GetFrameCount(new FrameDimension(bitmapFramework.FrameDimensionsList[0])) > 1)

@@ -1,0 +1,136 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using BrineLia;
+using Microsoft.Win32;
+using Xunit;
+
+namespace VisualLibrary.Tests
+{
+    public class HelperTests
+    {
+        [Fact]
+        public void FileCacheRoundTrips()
+        {
+            var name = Guid.NewGuid().ToString("N");
+            Assert.True(FileCacheHelper.Write(name + ".gz", "текст"));
+            Assert.True(FileCacheHelper.Read(name + ".gz", out string text));
+            Assert.Equal("текст", text);
+            Assert.True(FileCacheHelper.Settings_Write(name, "settings"));
+            Assert.True(FileCacheHelper.Settings_Read(name, out text));
+            Assert.Equal("settings", text);
+            Assert.False(FileCacheHelper.Read(name + ".absent", out text));
+            Assert.Null(text);
+        }
+
+        [Fact]
+        public void NamedLockAndMonitor()
+        {
+            var name = "VL-test " + Guid.NewGuid().ToString("N");
+            using (var first = new EventWaitHandleHelper(name))
+            using (var second = new EventWaitHandleHelper(name))
+            {
+                Assert.True(first.GetIsAvaibleEvent(true));
+                Assert.False(second.GetIsAvaibleEvent(false));
+
+                var signalled = new ManualResetEventSlim();
+                using (new EventMonitor(name, false, n => signalled.Set()))
+                {
+                    first.ReleaseEvent();
+                    Assert.True(signalled.Wait(5000));
+                }
+                Assert.True(second.GetIsAvaibleEvent(true));
+            }
+        }
+
+        [Fact]
+        public void GrayscaleKeepsAlpha()
+        {
+            using (var bitmap = new Bitmap(2, 1))
+            {
+                bitmap.SetPixel(0, 0, Color.FromArgb(128, 200, 30, 60));
+                using (var gray = bitmap.ToGrayscaleManaged())
+                {
+                    var pixel = gray.GetPixel(0, 0);
+                    Assert.Equal(128, pixel.A);
+                    Assert.True(pixel.R == pixel.G && pixel.G == pixel.B);
+                    Assert.NotSame(bitmap, gray);
+                }
+            }
+        }
+
+        [Theory]
+        [InlineData(50, 100)]
+        [InlineData(112, 100)]
+        [InlineData(113, 125)]
+        [InlineData(138, 150)]
+        [InlineData(275, 300)]
+        [InlineData(400, 350)]
+        public void DpiSnapsToStandardScale(int dpi, int scale)
+        {
+            Assert.Equal(scale, dpi.GetDPIStandartScale());
+        }
+
+        [Fact]
+        public void DrawingColorToBrush()
+        {
+            using (var brush = (SolidBrush)Color.Teal.ToBrush())
+                Assert.Equal(Color.Teal.ToArgb(), brush.Color.ToArgb());
+        }
+
+        [Fact]
+        public void PostRunsOnOwnerThread()
+        {
+            int owner = 0, ran = 0;
+            bool onOwner = true, fromWorker = true;
+            var ui = new Thread(() =>
+            {
+                owner = Thread.CurrentThread.ManagedThreadId;
+                var form = new Form { ShowInTaskbar = false };
+                form.Load += (s, e) =>
+                {
+                    var sync = new SynchronizationContextExt();
+                    onOwner = sync.IsThreadSyncContext;
+                    new Thread(() =>
+                    {
+                        fromWorker = sync.IsThreadSyncContext;
+                        sync.Post(_ => { ran = Thread.CurrentThread.ManagedThreadId; form.Close(); });
+                    }).Start();
+                };
+                Application.Run(form);
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            Assert.True(ui.Join(10000));
+            Assert.True(onOwner);
+            Assert.False(fromWorker);
+            Assert.Equal(owner, ran);
+        }
+    }
+
+    public class RegistryTests
+    {
+        static RegistryTests()
+        {
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Path.GetTempPath(), "vl-registry-" + Guid.NewGuid().ToString("N")));
+        }
+
+        [Fact]
+        public void WatcherSeesChange()
+        {
+            var sub = @"Software\VisualLibraryTests\" + Guid.NewGuid().ToString("N");
+            using (var key = Registry.CurrentUser.CreateSubKey(sub))
+            {
+                key.SetValue("v", "1");
+                var watcher = new RegistryWatcherParams(@"Software\", sub.Substring(9), "v");
+                Assert.True(watcher.ChekValueChanged());
+                Assert.False(watcher.ChekValueChanged());
+                key.SetValue("v", "2");
+                Assert.True(watcher.ChekValueChanged());
+                Assert.Equal("2", watcher.Value);
+            }
+        }
+    }
+}
