@@ -83,29 +83,14 @@ namespace VisualLibrary.Tests
         [Fact]
         public void PostRunsOnOwnerThread()
         {
-            int owner = 0, ran = 0;
-            bool onOwner = true, fromWorker = true;
-            var ui = new Thread(() =>
-            {
-                owner = Thread.CurrentThread.ManagedThreadId;
-                var form = new Form { ShowInTaskbar = false };
-                form.Load += (s, e) =>
-                {
-                    var sync = new SynchronizationContextExt();
-                    onOwner = sync.IsThreadSyncContext;
-                    new Thread(() =>
-                    {
-                        fromWorker = sync.IsThreadSyncContext;
-                        sync.Post(_ => { ran = Thread.CurrentThread.ManagedThreadId; form.Close(); });
-                    }).Start();
-                };
-                Application.Run(form);
-            });
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
-            Assert.True(ui.Join(10000));
-            Assert.True(onOwner);
-            Assert.False(fromWorker);
+            var (owner, sync) = UiThread.Run(() => (Thread.CurrentThread.ManagedThreadId, new SynchronizationContextExt()));
+            Assert.True(UiThread.Run(() => sync.IsThreadSyncContext));
+            Assert.False(sync.IsThreadSyncContext);
+
+            int ran = 0;
+            var done = new ManualResetEventSlim();
+            sync.Post(_ => { ran = Thread.CurrentThread.ManagedThreadId; done.Set(); });
+            Assert.True(done.Wait(10000));
             Assert.Equal(owner, ran);
         }
     }

@@ -119,8 +119,9 @@ namespace BrineLia.MiveMex
             RowHeadersDefaultCellStyle.Padding = new System.Windows.Forms.Padding(RowHeadersWidth);
             RowsDefaultCellStyle.BackColor = Color.White;
             RowsDefaultCellStyle.SelectionBackColor = Color.LightGray;
-            RowHeadersDefaultCellStyle.SelectionForeColor = Color.Black;
-            RowHeadersDefaultCellStyle.Padding = new System.Windows.Forms.Padding(RowHeadersWidth);
+            // Data cells are painted from DefaultCellStyle's selection colours.
+            DefaultCellStyle.SelectionBackColor = Color.LightGray;
+            DefaultCellStyle.SelectionForeColor = Color.Black;
             ColumnHeadersBorderStyle = DataGridViewHeaderBorderStyle.None;
             RowHeadersBorderStyle = DataGridViewHeaderBorderStyle.None;
             BackgroundColor = Color.White;

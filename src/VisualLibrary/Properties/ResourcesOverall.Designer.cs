@@ -111,6 +111,12 @@ namespace VisualLibrary.Properties {
             }
         }
         
+        public static string Error_Unknown {
+            get {
+                return ResourceManager.GetString("Error_Unknown", resourceCulture);
+            }
+        }
+        
         public static string ExporttoExcel {
             get {
                 return ResourceManager.GetString("ExporttoExcel", resourceCulture);

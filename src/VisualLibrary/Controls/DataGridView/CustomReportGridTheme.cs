@@ -170,4 +170,19 @@ namespace VisualLibrary.Controls.DataGridView
             : base(Color.Black, Color.Black, Color.FromArgb(147, 135, 114), Color.FromArgb(88, 81, 68), new Thickness<Brush>(Color.FromArgb(168, 158, 142).ToBrush()), new Thickness<Brush>(Color.FromArgb(101, 95, 85).ToBrush()))
         { }
     }
+
+    public class CustomGridWetAsphaltStripesTheme : CustomGridTheme
+    {
+        public override string Name { get { return ResourcesOverall.WetAsphaltStripesTheme; } }
+        public override Guid ID { get { return Guid.Parse("D9FC4871-FE7A-4349-BCAA-250521CEDF6E"); } }
+
+        /// <summary>
+        /// White text on dark slate blue-grey rows that alternate (wet asphalt, then the darker
+        /// midnight blue on even rows); selected rows go darker still, with grey 189 text.
+        /// </summary>
+        public CustomGridWetAsphaltStripesTheme()
+            : base(Color.White, Color.FromArgb(189, 195, 199), Color.FromArgb(52, 73, 94), Color.FromArgb(44, 62, 80), Color.FromArgb(31, 44, 56), Color.FromArgb(26, 37, 48),
+                  new Thickness<Brush>(Color.FromArgb(70, 95, 120).ToBrush()), new Thickness<Brush>(Color.FromArgb(60, 82, 104).ToBrush()), new Thickness<Brush>(Color.FromArgb(20, 28, 36).ToBrush()), new Thickness<Brush>(Color.FromArgb(16, 23, 30).ToBrush()))
+        { }
+    }
 }

@@ -1,0 +1,41 @@
+using System.ComponentModel;
+using System.Windows.Forms;
+
+namespace BrineLia.MiveMex
+{
+    public delegate void PrePaintEventHandler(object sender, ExtPaintEventArgs e);
+
+    public delegate void PostPaintEventHandler(object sender, ExtPaintEventArgs e);
+
+    public delegate void PreScrollEventHandler(object sender, ExtScrollEventArgs e);
+
+    /// <summary>
+    /// Paint arguments that a handler can mark as handled to skip the grid's own painting.
+    /// </summary>
+    public class ExtPaintEventArgs : PaintEventArgs
+    {
+        public bool Handled { get; set; }
+
+        public ExtPaintEventArgs(PaintEventArgs e) : base(e.Graphics, e.ClipRectangle) { }
+    }
+
+    /// <summary>
+    /// Scroll arguments that a handler can mark as handled to skip the grid's own scrolling.
+    /// </summary>
+    public class ExtScrollEventArgs : ScrollEventArgs
+    {
+        public bool Handled { get; set; }
+
+        public ExtScrollEventArgs(ScrollEventArgs e) : base(e.Type, e.OldValue, e.NewValue, e.ScrollOrientation) { }
+    }
+
+    /// <summary>
+    /// A bound list that tells before and after each change, so the grid can pause redrawing.
+    /// </summary>
+    public interface IExtBindingList
+    {
+        event ListChangedEventHandler PreListChanged;
+
+        event ListChangedEventHandler PostListChanged;
+    }
+}
