@@ -117,5 +117,17 @@ namespace VisualLibrary.Tests
                 Assert.Equal("2", watcher.Value);
             }
         }
+
+        [Fact]
+        public void RegistryStringSavedAndReadBack()
+        {
+            var sub = @"Software\VisualLibraryTests\" + Guid.NewGuid().ToString("N");
+            string value = "unchanged";
+            Assert.False(RegHelpers.ReadRegistryString(sub, "Main_Top", ref value));
+            Assert.Equal("unchanged", value);
+            RegHelpers.SaveRegistryString(sub, "Main_Top", "120");
+            Assert.True(RegHelpers.ReadRegistryString(sub, "Main_Top", ref value));
+            Assert.Equal("120", value);
+        }
     }
 }

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.IO.Compression;
+using System.Security.AccessControl;
+using System.Security.Principal;
 using System.Text;
 
 namespace BrineLia
@@ -50,6 +52,17 @@ namespace BrineLia
             {
                 return false;
             }
+        }
+
+        /// <summary>
+        /// Gives the current user the chosen rights (read, write, execute) on a file.
+        /// </summary>
+        public static void GrantAccess(string path, bool read, bool write, bool execute)
+        {
+            var rights = (read ? FileSystemRights.Read : 0) | (write ? FileSystemRights.Write : 0) | (execute ? FileSystemRights.ExecuteFile : 0);
+            var security = File.GetAccessControl(path);
+            security.AddAccessRule(new FileSystemAccessRule(WindowsIdentity.GetCurrent().User, rights, AccessControlType.Allow));
+            File.SetAccessControl(path, security);
         }
     }
 }

@@ -18,5 +18,27 @@ namespace BrineLia
             }
             return value != null;
         }
+
+        /// <summary>
+        /// Reads a value under HKCU at subPath as text; false, and value untouched, when it is absent.
+        /// </summary>
+        public static bool ReadRegistryString(string subPath, string name, ref string value)
+        {
+            if (!ReadRegistryValue(subPath, "", name, out object stored, false, null))
+                return false;
+            value = stored.ToString();
+            return true;
+        }
+
+        /// <summary>
+        /// Writes a text value under HKCU at subPath, creating the key.
+        /// </summary>
+        public static void SaveRegistryString(string subPath, string name, string value)
+        {
+            using (var key = Registry.CurrentUser.CreateSubKey(subPath))
+            {
+                key.SetValue(name, value);
+            }
+        }
     }
 }

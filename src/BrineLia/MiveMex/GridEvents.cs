@@ -29,6 +29,19 @@ namespace BrineLia.MiveMex
         public ExtScrollEventArgs(ScrollEventArgs e) : base(e.Type, e.OldValue, e.NewValue, e.ScrollOrientation) { }
     }
 
+    public delegate void ExtDataGridViewCellMouseEventHandler(object sender, ExtDataGridViewCellMouseEventArgs e);
+
+    /// <summary>
+    /// Cell mouse arguments that a handler can mark as handled.
+    /// </summary>
+    public class ExtDataGridViewCellMouseEventArgs : DataGridViewCellMouseEventArgs
+    {
+        public bool Handled { get; set; }
+
+        public ExtDataGridViewCellMouseEventArgs(DataGridViewCellMouseEventArgs e)
+            : base(e.ColumnIndex, e.RowIndex, e.X, e.Y, new MouseEventArgs(e.Button, e.Clicks, e.X, e.Y, e.Delta)) { }
+    }
+
     /// <summary>
     /// A bound list that tells before and after each change, so the grid can pause redrawing.
     /// </summary>

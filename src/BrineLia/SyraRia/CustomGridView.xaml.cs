@@ -395,7 +395,7 @@ namespace BrineLia.SyraRia
         {
             try
             {
-                if ((int)Math.Round(e.NewValue) != CustomDgv.HorizontalScrollingOffset)
+                if ((int)Math.Round(e.NewValue * 100d) != CustomDgv.HorizontalScrollingOffset)
                 {
                     CustomHorizontalScroll.Value = e.NewValue;
                     // Follows the linked grid: its bar value is copied to this bar and applied as
