@@ -23,13 +23,13 @@ namespace VisualLibrary.Controls
     {
         public static readonly DependencyProperty WizardPagesProperty =
             DependencyProperty.Register(
-                "WizardPages", typeof(BrineLia.IWizardPages), typeof(WizardPagesNavigatorControl),
+                "WizardPages", typeof(global::BrineLia.IWizardPages), typeof(WizardPagesNavigatorControl),
                     new UIPropertyMetadata(null, WizardPagesPropertyChanged)
                 );
 
-        public BrineLia.IWizardPages WizardPages
+        public global::BrineLia.IWizardPages WizardPages
         {
-            get { return (BrineLia.IWizardPages)GetValue(WizardPagesProperty); }
+            get { return (global::BrineLia.IWizardPages)GetValue(WizardPagesProperty); }
             set { SetValue(WizardPagesProperty, value); }
         }
 

@@ -8,8 +8,8 @@ namespace VisualLibrary.Controls.DataGridWPF
     using System.Windows.Controls;
     using System.Windows.Input;
     using System.Windows.Media;
-    using BrineLia;
-    using BrineLia.SyraRia;
+    using global::BrineLia;
+    using global::BrineLia.SyraRia;
 
     /// <summary>
     /// WPF data grid that mirrors its selection into bindable properties, offers scroll buttons
@@ -1259,7 +1259,7 @@ namespace VisualLibrary.Controls.DataGridWPF
                 // once the cursor is outside the grid.
                 CheckDragDropImageVisibility(true);
             }
-            base.OnPreviewDragLeave(e);
+            base.OnDragLeave(e);
         }
 
         #endregion

@@ -2,6 +2,7 @@ using BrineLia.SyraRia;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 
 namespace VisualLibrary.Controls.DataGridWPF
 {

@@ -159,7 +159,7 @@ namespace VisualLibrary.Controls.ListViewDragDrop.ViewElements
         {
             this.InitializeComponent();
             syncContext = SynchronizationContext.Current;
-            _mouseHook = new BrineLia.MouseHookAction();
+            _mouseHook = new global::BrineLia.MouseHookAction();
             _mouseHook.MouseAction += new MouseHookEventHandler(_mouseHook_MouseAction);
         }   
 
