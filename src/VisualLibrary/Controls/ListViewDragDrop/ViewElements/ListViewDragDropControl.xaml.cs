@@ -97,13 +97,12 @@ namespace VisualLibrary.Controls.ListViewDragDrop.ViewElements
         {
 
             // Change notifications raised from another thread are dropped; only calls on the
-            // synchronization context captured in the constructor rebuild the item list, so a
-            // collection swapped from a worker thread is not picked up until the next change
-            // raised on the UI thread.
-            if (SynchronizationContext.Current != syncContext)
+            // control's own thread rebuild the item list, so a collection swapped from a worker
+            // thread is not picked up until the next change raised on the UI thread.
+            if (Thread.CurrentThread != Dispatcher.Thread)
             { return; }
 
-            if (ItemsSourceCollectionChanged != null)
+            if (ItemsSourceCollectionChanged != null && e.PropertyName == ItemsSourceName)
             {
                 // Detaches from the previously tracked collection first, so a property change or
                 // repeated resync never leaves more than one CollectionChanged subscription.
@@ -522,6 +521,8 @@ namespace VisualLibrary.Controls.ListViewDragDrop.ViewElements
             DragView.PreviewMouseMove += _thisWindow_PreviewMouseMove;
             DragView.MouseLeave += _thisWindow_MouseLeave;
             DragView.PreviewMouseUp += Grid_PreviewMouseUp;
+            DragView.MouseLeave += DragView_MouseLeave;
+            DragView.imgAnimation.MouseWheel += imgAnimation_MouseWheel;
             DragView.Show();
         }
 
@@ -539,6 +540,8 @@ namespace VisualLibrary.Controls.ListViewDragDrop.ViewElements
                 DragView.PreviewMouseMove -= _thisWindow_PreviewMouseMove;
                 DragView.MouseLeave -= _thisWindow_MouseLeave;
                 DragView.PreviewMouseUp -= Grid_PreviewMouseUp;
+                DragView.MouseLeave -= DragView_MouseLeave;
+                DragView.imgAnimation.MouseWheel -= imgAnimation_MouseWheel;
                 DragView.Close();
             }
         }
