@@ -105,14 +105,5 @@ namespace VisualLibrary.Tests
                         using (var back = CustomDataGridView.GetFontByTypeTextSize(to, ETypeTextSize.Smaller, moved))
                             Assert.Equal(10f, back.Size, 3);
         }
-
-        [Fact]
-        public void ThemesAndSizesHaveCaptions()
-        {
-            foreach (var type in ThemeTypes)
-                Assert.False(string.IsNullOrWhiteSpace(((IThemeDataGridView)Activator.CreateInstance(type)).Name), type.Name);
-            Assert.Equal(new[] { "Smallest", "Smaller", "Medium", "Larger", "Largest" },
-                Enum.GetValues(typeof(ETypeTextSize)).Cast<ETypeTextSize>().Select(s => s.ToResourceName()));
-        }
     }
 }

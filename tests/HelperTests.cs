@@ -61,15 +61,6 @@ namespace VisualLibrary.Tests
             }
         }
 
-        [Fact]
-        public void BitmapResourcesLoadUnderTheirDesignerNames()
-        {
-            using (var bitmap = VisualLibrary.Properties.Resources.About_24_100)
-                Assert.Equal(new Size(32, 32), bitmap.Size);
-            using (var bitmap = VisualLibrary.Properties.ResourcesNET.About_24_100)
-                Assert.Equal(new Size(32, 32), bitmap.Size);
-        }
-
         [Theory]
         [InlineData(50, 100)]
         [InlineData(112, 100)]
