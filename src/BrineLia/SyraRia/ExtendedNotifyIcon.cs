@@ -90,7 +90,7 @@ namespace BrineLia.SyraRia
                 if (IconPopup != null && !IconPopup.IsOpen)
                 {
                     IconPopup.IsOpen = true;
-                    PerMonitorDPIWindow.RECT popWindowRectInfo = IconPopup.getCurrentPosLegacy();
+                    RECT popWindowRectInfo = IconPopup.getCurrentPosLegacy();
                     var popUpWindowPoint = GetWindowPosition(popWindowRectInfo.Width, IconPopup.getCurrentPosLegacy().Height);
                     IconPopup.SetPosition(popUpWindowPoint);
                 }

@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Interop;
 
@@ -10,37 +9,23 @@ namespace BrineLia.SyraRia
     /// </summary>
     public class PerMonitorDPIWindow : Window
     {
-        [StructLayout(LayoutKind.Sequential)]
-        public struct RECT
-        {
-            public int Left;
-            public int Top;
-            public int Right;
-            public int Bottom;
-
-            public int Width => Right - Left;
-
-            public int Height => Bottom - Top;
-        }
-
         [Flags]
         protected enum SetWindowPosFlags : uint
         {
-            ASYNCWINDOWPOS = 0x4000,
+            ASYNCWINDOWPOS = UIHelper.SetWindowPosFlags.ASYNCWINDOWPOS,
         }
 
-        [DllImport("user32.dll", SetLastError = true)]
-        protected static extern bool SetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int x, int y, int cx, int cy, SetWindowPosFlags uFlags);
-
-        [DllImport("user32.dll", SetLastError = true)]
-        private static extern bool GetWindowRect(IntPtr hWnd, out RECT lpRect);
+        protected static bool SetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int x, int y, int cx, int cy, SetWindowPosFlags uFlags)
+        {
+            return UIHelper.SetWindowPos(hWnd, hWndInsertAfter, x, y, cx, cy, (UIHelper.SetWindowPosFlags)uFlags);
+        }
 
         /// <summary>
         /// The window's rectangle in screen pixels; empty before the window has a handle.
         /// </summary>
         public RECT getCurrentPosLegacy()
         {
-            GetWindowRect(new WindowInteropHelper(this).Handle, out RECT rect);
+            UIHelper.GetWindowPosLegacy(new WindowInteropHelper(this).Handle, out RECT rect);
             return rect;
         }
 
