@@ -30,5 +30,13 @@ namespace VisualLibrary.Tests
             Assert.Equal(new Guid("6B29FC40-CA47-1067-B31D-00DD010662DA"), events.EventsGuid);
             Assert.Throws<ArgumentNullException>(() => ComProgIdAttribute.GetAttribute(null));
         }
+
+        [Fact]
+        public void ReleaseIgnoresNonComObjectAndClearsReference()
+        {
+            object server = new Sink();
+            COMUtils.ReleaseComRef(ref server);
+            Assert.Null(server);
+        }
     }
 }
