@@ -9,11 +9,9 @@ namespace BrineLia
     /// </summary>
     public abstract class BaseViewModel : INotifyPropertyChanged, IDisposable
     {
-        protected readonly object _owner;
-
+        /// <param name="owner">The object that owns the view model; the wizard models pass null.</param>
         protected BaseViewModel(object owner)
         {
-            _owner = owner;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
