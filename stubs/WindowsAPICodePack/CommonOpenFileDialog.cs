@@ -1,5 +1,5 @@
 // Stand-in for CommonOpenFileDialog and CommonFileDialogResult of Microsoft's Windows API Code Pack, which no package
-// registry here serves. Only the members VLFileHelper uses; the dialog's work is done by Windows Forms' own dialogs.
+// registry here serves. Only the members VLFileHelper uses; the dialog's work is done by Windows Forms' folder picker.
 using System;
 using System.Windows.Forms;
 
@@ -29,27 +29,16 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
         public string FileName { get; private set; }
 
         /// <summary>
-        /// Shows a folder picker (or a file picker) owned by the window handle; on Ok, FileName holds the choice.
+        /// Shows a folder picker owned by the window handle; on Ok, FileName holds the chosen folder.
         /// </summary>
         public CommonFileDialogResult ShowDialog(IntPtr ownerHandle)
         {
             string start = string.IsNullOrWhiteSpace(InitialDirectory) ? DefaultDirectory : InitialDirectory;
             DialogResult result;
-            if (IsFolderPicker)
+            using (var dialog = new FolderBrowserDialog { SelectedPath = start })
             {
-                using (var dialog = new FolderBrowserDialog { SelectedPath = start })
-                {
-                    result = dialog.ShowDialog(new Owner(ownerHandle));
-                    FileName = dialog.SelectedPath;
-                }
-            }
-            else
-            {
-                using (var dialog = new OpenFileDialog { InitialDirectory = start })
-                {
-                    result = dialog.ShowDialog(new Owner(ownerHandle));
-                    FileName = dialog.FileName;
-                }
+                result = dialog.ShowDialog(new Owner(ownerHandle));
+                FileName = dialog.SelectedPath;
             }
             return result == DialogResult.OK ? CommonFileDialogResult.Ok
                 : result == DialogResult.Cancel ? CommonFileDialogResult.Cancel : CommonFileDialogResult.None;

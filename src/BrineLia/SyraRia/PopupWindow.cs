@@ -41,8 +41,6 @@ namespace BrineLia.SyraRia
             AllowsTransparency = true;
             Background = Brushes.Transparent;
 
-            IsOpen = false;
-
             // Distribute if any mode are Stretch
             HorizontalContentAlignment = HorizontalAlignment.Stretch;
             VerticalContentAlignment = VerticalAlignment.Stretch;
@@ -57,6 +55,8 @@ namespace BrineLia.SyraRia
             {
                 Show();
             }
+
+            IsOpen = false;
         }
 
         public void SetPosition(System.Drawing.Point location)  

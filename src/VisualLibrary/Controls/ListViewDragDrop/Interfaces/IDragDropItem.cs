@@ -7,13 +7,13 @@ namespace VisualLibrary.Controls.ListViewDragDrop.Interfaces
     /// </summary>
     public interface IDragDropItem
     {
-        bool CanDeleteItem { get; }
+        bool CanDeleteItem { get; set; }
 
-        bool CanDragedItem { get; }
+        bool CanDragedItem { get; set; }
 
-        bool CanResize { get; }
+        bool CanResize { get; set; }
 
-        double MinWidth { get; }
+        double MinWidth { get; set; }
 
         double Width { get; set; }
 

@@ -445,8 +445,7 @@ namespace VisualLibrary.Controls.ListViewDragDrop.ViewElements
         {
             this.InitializeComponent();
             // Captured on the thread that creates the control, normally the UI thread.
-            // dContextNotify_PropertyChanged compares against it, and the worker threads post all
-            // collection changes back through it.
+            // The worker threads post all collection changes back through it.
             syncContext = SynchronizationContext.Current;
             this.Loaded += ListViewDragDropControl_Loaded;
         }
