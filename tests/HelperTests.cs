@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Threading;
@@ -34,6 +35,7 @@ namespace VisualLibrary.Tests
             {
                 Assert.True(first.GetIsAvaibleEvent(true));
                 Assert.False(second.GetIsAvaibleEvent(false));
+                Assert.False(second.GetIsAvaibleEvent(true));
 
                 var signalled = new ManualResetEventSlim();
                 using (new EventMonitor(name, false, n => signalled.Set()))
@@ -42,6 +44,15 @@ namespace VisualLibrary.Tests
                     Assert.True(signalled.Wait(5000));
                 }
                 Assert.True(second.GetIsAvaibleEvent(true));
+
+                int calls = 0;
+                using (new EventMonitor(name, true, n => Interlocked.Increment(ref calls)))
+                {
+                    second.ReleaseEvent();
+                    Assert.True(SpinWait.SpinUntil(() => calls > 0, 5000));
+                    Thread.Sleep(300);
+                    Assert.Equal(1, calls);
+                }
             }
         }
 
@@ -115,6 +126,7 @@ namespace VisualLibrary.Tests
                 key.SetValue("v", "2");
                 Assert.True(watcher.ChekValueChanged());
                 Assert.Equal("2", watcher.Value);
+                Assert.Single(new HashSet<RegistryWatcherParams> { watcher, new RegistryWatcherParams(@"SOFTWARE\", sub.Substring(9).ToUpperInvariant(), "V") });
             }
         }
 

@@ -67,18 +67,21 @@ namespace BrineLia
         private void ChangedSelectedPage()
         {
             // Order matters here: the property notification comes first, then the derived hook,
-            // then subscribers such as pages refreshing IsSelected. Handler exceptions are caught
-            // and dropped, and the selection has already changed by then.
+            // then subscribers such as pages refreshing IsSelected. Each handler's exception is
+            // caught and dropped, so the later handlers still run; the selection has already changed.
             this.OnPropertyChanged(() => SelectedPage);
 
             ChangedSelectedPageImpl();
 
-            try
+            foreach (ChangeSelectedPageHandler handler in OnSelectedPageChanged?.GetInvocationList() ?? new Delegate[0])
             {
-                OnSelectedPageChanged?.Invoke();
-            }
-            catch (Exception)
-            {
+                try
+                {
+                    handler();
+                }
+                catch (Exception)
+                {
+                }
             }
         }
 
@@ -149,7 +152,7 @@ namespace BrineLia
             if (Pages != null)
                 return Pages.GetEnumerator();
 
-            return null;
+            return Enumerable.Empty<IWizardPage>().GetEnumerator();
         }
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
@@ -157,7 +160,7 @@ namespace BrineLia
             if (Pages != null)
                 return Pages.GetEnumerator();
 
-            return null;
+            return Enumerable.Empty<IWizardPage>().GetEnumerator();
         }
 
         public override void Dispose()

@@ -92,13 +92,13 @@ namespace BrineLia
         public static System.Windows.Media.Color GetRelativeColor(double offset, System.Windows.Media.GradientStopCollection gsc)
         {
             // Needs at least one stop. Starts from the outermost stops, and the loop narrows them
-            // to the nearest stops strictly below and strictly above offset.
+            // to the nearest stop at or below offset and the nearest strictly above it.
             var lower = gsc.Where(w => w.Offset == gsc.Min(m => m.Offset)).First();
             var upper = gsc.Where(w => w.Offset == gsc.Max(m => m.Offset)).First();
 
             foreach (var curGsc in gsc)
             {
-                if (curGsc.Offset < offset && curGsc.Offset > lower.Offset)
+                if (curGsc.Offset <= offset && curGsc.Offset > lower.Offset)
                 {
                     lower = curGsc;
                 }
@@ -107,6 +107,10 @@ namespace BrineLia
                     upper = curGsc;
                 }
             }
+
+            // A single stop, or an offset at or past the last stop, has no span to blend over.
+            if (upper.Offset == lower.Offset)
+                return lower.Color;
 
             // Linear in scRGB channels: stops 0 black and 1 white at offset 0.25 give ScR
             // 0.25*(1-0)/(1-0)+0 = 0.25. At 0.5, ScR is 0.5 but the R byte is not 128.
@@ -128,9 +132,8 @@ namespace BrineLia
         /// <param name="colors">An array of gradient stops/colors in the order of the start color to end color e.g Black, White</param>
         public static System.Windows.Media.Color GetRelativeColor(double offset, params System.Windows.Media.Color[] colors)
         {
-            // Only a null array returns Transparent; an empty one goes on to the collection
-            // overload.
-            if (colors != null)
+            // A null or empty array returns Transparent.
+            if (colors != null && colors.Length > 0)
             {
                 var gsc = new System.Windows.Media.GradientStopCollection();
 

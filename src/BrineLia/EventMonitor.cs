@@ -55,12 +55,12 @@ namespace BrineLia
             _actInvoke = act;
             _name = name;
             _isWaitAlways = isWaitAlways;
-            _exitEvent = new EventWaitHandle(false, EventResetMode.AutoReset);
-            // This throws if no event with this name exists yet. Only Synchronize is requested,
-            // which is enough to wait on the event but not to set it.
+            // This throws if no event with this name exists yet, before the exit event is made.
+            // Synchronize waits on the event; Modify lets always mode reset it, but not set it.
             _outEvent = EventWaitHandle.OpenExisting(
                 @"Global\" + Regex.Replace(_name, @"[^\p{L}0-9]", ""),
-                EventWaitHandleRights.Synchronize); // событие должно быть создано EventWaitHandleHelper, под его именем
+                EventWaitHandleRights.Synchronize | EventWaitHandleRights.Modify); // событие должно быть создано EventWaitHandleHelper, под его именем
+            _exitEvent = new EventWaitHandle(false, EventResetMode.AutoReset);
 
             // The thread is marked background so it does not keep the process alive. The callback
             // runs on this STA thread, not on the caller's thread.
@@ -80,15 +80,25 @@ namespace BrineLia
 
             do
             {
-                // A manual-reset event stays signaled, so in always mode the callback runs again
-                // on every pass until the event is reset.
-                var rez = WaitHandle.WaitAny(ewh);
+                // A manual-reset event stays signaled, so always mode resets it before each
+                // callback. Dispose may close the handles just before the wait, which ends the thread.
+                int rez;
+                try
+                {
+                    rez = WaitHandle.WaitAny(ewh);
+                }
+                catch (ObjectDisposedException)
+                {
+                    return;
+                }
                 // Index 0, the exit event, only falls through to the loop check. When isWaitAlways
                 // is false, the thread ends after the first wake of either kind.
                 if (rez == 1 /*_outEvent*/)
                 {
                     try
                     {
+                        if (_isWaitAlways)
+                            _outEvent.Reset();
                         _actInvoke(_name);
                     }
                     catch (Exception e)

@@ -20,16 +20,17 @@ namespace BrineLia
             {
                 try
                 {
-                    // The value is built once and then cached. If building fails, null is
-                    // returned, and the event gets default security.
+                    // The value is cached once built. If building fails, null is returned, and
+                    // the event gets default security.
                     if (_EwhSecurity == null)
                     {
-                        _EwhSecurity = new EventWaitHandleSecurity();
+                        var security = new EventWaitHandleSecurity();
                         // Every account gets full control, so processes running under other users
                         // can open and set the event.
-                        _EwhSecurity.AddAccessRule(new EventWaitHandleAccessRule("Everyone",
+                        security.AddAccessRule(new EventWaitHandleAccessRule("Everyone",
                             EventWaitHandleRights.FullControl,
                             AccessControlType.Allow));
+                        _EwhSecurity = security;
                     }
                 }
                 catch (Exception)
@@ -94,9 +95,14 @@ namespace BrineLia
                 // Any failure, such as denied access, counts as not available.
                 isCreate = false;
             }
-            // Releasing also sets the event, so even a plain check signals every EventMonitor
-            // waiting on this name.
-            if (!isCaptureEvent)
+            // The handle to another process's event is closed without setting it; a handle this
+            // call created is released at once by a plain check.
+            if (!isCreate)
+            {
+                _waitObject?.Dispose();
+                _waitObject = null;
+            }
+            else if (!isCaptureEvent)
             {
                 ReleaseEvent();
             }

@@ -124,17 +124,17 @@ namespace BrineLia
         {
             if (source != null)
             {
-                // Assumes 4 bytes per pixel in B, G, R, A order. The output is Bgra32 with the
-                // same DPI and the alpha of each pixel kept.
-                int stride = (int)source.Width * 4;
-                byte[] ba = new byte[stride * (int)source.Height];
+                // Assumes 4 bytes per pixel in B, G, R, A order. Sizes are in pixels, not in
+                // DPI-scaled units. The output is Bgra32 with the same DPI and the alpha kept.
+                int stride = source.PixelWidth * 4;
+                byte[] ba = new byte[stride * source.PixelHeight];
                 source.CopyPixels(ba, stride, 0);
 
-                byte[] gs = new byte[(int)source.Width * (int)source.Height * 4];
+                byte[] gs = new byte[source.PixelWidth * source.PixelHeight * 4];
 
                 int i = 0, j = 0;
                 // i counts pixels, and j advances 4 bytes per pixel through the source buffer.
-                for (int n = (int)source.Width * (int)source.Height; i < n; i++)
+                for (int n = source.PixelWidth * source.PixelHeight; i < n; i++)
                 {
                     // Sequence BGRA
                     byte px_b = ba[j++];
@@ -151,14 +151,14 @@ namespace BrineLia
                 }
 
                 BitmapSource bitmap = BitmapSource.Create(
-                    (int)source.Width,
-                    (int)source.Height,
+                    source.PixelWidth,
+                    source.PixelHeight,
                     source.DpiX,
                     source.DpiY,
                     PixelFormats.Bgra32,
                     null,
                     gs,
-                    (int)source.Width * 4);
+                    source.PixelWidth * 4);
 
                 return bitmap;
             }

@@ -56,9 +56,9 @@ namespace BrineLia
         {
             if (RegHelpers.ReadRegistryValue(_rootDir, _regSubPath, _name, out object newVal, _localMachine, _isReg64))
             {
-                // Static object.Equals compares boxed values by value. Arrays such as REG_BINARY
-                // or REG_MULTI_SZ compare by reference, so every read of them counts as a change.
-                if (!Equals(Value, newVal))
+                // Boxed values compare by value, and arrays such as REG_BINARY or REG_MULTI_SZ
+                // element by element.
+                if (!System.Collections.StructuralComparisons.StructuralEqualityComparer.Equals(Value, newVal))
                 {
                     Value = newVal;
                     return true;
@@ -95,14 +95,14 @@ namespace BrineLia
         public override int GetHashCode()
         {
             // Multiply-by-31 accumulation; null strings and a null _isReg64 are skipped rather
-            // than hashed.
+            // than hashed. Strings hash ignoring case, as Equals compares them.
             int val = 0;
             if (_rootDir != null)
-                val = val * 31 + _rootDir.GetHashCode();
+                val = val * 31 + StringComparer.InvariantCultureIgnoreCase.GetHashCode(_rootDir);
             if (_regSubPath != null)
-                val = val * 31 + _regSubPath.GetHashCode();
+                val = val * 31 + StringComparer.InvariantCultureIgnoreCase.GetHashCode(_regSubPath);
             if (_name != null)
-                val = val * 31 + _name.GetHashCode();
+                val = val * 31 + StringComparer.InvariantCultureIgnoreCase.GetHashCode(_name);
             val = val * 31 + _localMachine.GetHashCode();
             if (_isReg64 != null)
                 val = val * 31 + _isReg64.GetHashCode();

@@ -56,7 +56,7 @@ namespace BrineLia
             // After Dispose, a call from another thread does nothing and the callback never runs.
             // On the owning thread it still runs inline.
             if (IsAvaibleSyncContext)
-                _syncContext.Send(d, state);
+                _syncContext?.Send(d, state);
             else if (IsThreadSyncContext)
                 d.Invoke(state);
         }
@@ -71,7 +71,7 @@ namespace BrineLia
             // Post is asynchronous only when marshalled. On the owning thread it runs inline and
             // synchronously, just like Send.
             if (IsAvaibleSyncContext)
-                _syncContext.Post(d, state);
+                _syncContext?.Post(d, state);
             else if (IsThreadSyncContext)
                 d.Invoke(state);
         }
