@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using BrineLia.MiveMex;
 using VisualLibrary.Controls.DataGridView;
@@ -81,6 +82,32 @@ namespace VisualLibrary.Tests
             var colors = Paint(null);
             Assert.Equal(Color.White.ToArgb(), colors[0].ToArgb());
             Assert.Equal(Color.LightGray.ToArgb(), colors[1].ToArgb());
+        }
+
+        [Fact]
+        public void HeaderPressSnapshotsHeaderOfGridAwayFromOrigin()
+        {
+            UiThread.Run(() =>
+            {
+                using (var form = new Form { Width = 400, Height = 300, ShowInTaskbar = false })
+                using (var grid = new CustomDataGridView { Left = 60, Top = 40, Width = 300, Height = 200, Theme = new CustomGridBlueTheme() })
+                {
+                    form.Controls.Add(grid);
+                    form.Show();
+                    grid.DataSource = new[] { "a", "b" };
+                    Application.DoEvents();
+
+                    var header = grid.GetCellDisplayRectangle(0, -1, true);
+                    var press = new MouseEventArgs(MouseButtons.Left, 1, header.Left + 5, header.Top + header.Height / 2, 0);
+                    typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { press });
+                    var image = (Bitmap)typeof(CustomDataGridView).GetProperty("MouseDownColumnImage", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(grid);
+                    using (var whole = new Bitmap(grid.Width, grid.Height))
+                    {
+                        grid.DrawToBitmap(whole, new Rectangle(0, 0, grid.Width, grid.Height));
+                        Assert.Equal(whole.GetPixel(header.Left + 5, header.Top + header.Height / 2).ToArgb(), image.GetPixel(5, header.Height / 2).ToArgb());
+                    }
+                }
+            });
         }
 
         [Fact]

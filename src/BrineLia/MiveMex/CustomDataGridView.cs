@@ -159,13 +159,16 @@ namespace BrineLia.MiveMex
         /// </summary>
         private Bitmap GetBitmapByRectangle(Rectangle rect)
         {
-            var bitmap = new Bitmap(Width, Height);
-            DrawToBitmap(bitmap, Bounds);
+            using (var bitmap = new Bitmap(Width, Height))
+            {
+                // Drawn at the bitmap's origin, not at the grid's location in its parent.
+                DrawToBitmap(bitmap, new Rectangle(0, 0, Width, Height));
 
-            var newSizeImage = new Bitmap(rect.Width, rect.Height);
-            using (Graphics g = Graphics.FromImage(newSizeImage))
-                g.DrawImage(bitmap, 0, 0, rect, GraphicsUnit.Pixel);
-            return newSizeImage;
+                var newSizeImage = new Bitmap(rect.Width, rect.Height);
+                using (Graphics g = Graphics.FromImage(newSizeImage))
+                    g.DrawImage(bitmap, 0, 0, rect, GraphicsUnit.Pixel);
+                return newSizeImage;
+            }
         }
 
         void MyDataGridView_Resize(object sender, EventArgs e)
@@ -391,6 +394,7 @@ namespace BrineLia.MiveMex
                 if (hit.Type == DataGridViewHitTestType.ColumnHeader && (e.Button & MouseButtons.Left) == MouseButtons.Left && AllowUserToOrderColumns)
                 {
                     Rectangle rect = GetCellDisplayRectangle(MouseDownColumnIndex, MouseDownRowIndex, true);
+                    MouseDownColumnImage?.Dispose();
                     MouseDownColumnImage = GetBitmapByRectangle(rect);
                 }
             }
@@ -419,6 +423,7 @@ namespace BrineLia.MiveMex
                 MouseDownPoint = System.Drawing.Point.Empty;
                 MouseMoveDownCellCorrectPoint = System.Drawing.Point.Empty;
                 MouseDownColumnIndex = -1;
+                MouseDownColumnImage?.Dispose();
                 MouseDownColumnImage = null;
             }
             catch (Exception) { }
@@ -444,6 +449,7 @@ namespace BrineLia.MiveMex
                 Color fColor = Color.Black;
                 Brush bColor = Brushes.White;
                 Font font = null;
+                Font boldFont = null;
                 if (e.RowIndex == -1)
                 {
                     bColor = ColorConverters.ToBrush(ColumnHeadersDefaultCellStyle.BackColor);
@@ -455,7 +461,7 @@ namespace BrineLia.MiveMex
                     bColor = ColorConverters.ToBrush(RowHeadersDefaultCellStyle.SelectionBackColor);
                     fColor = RowHeadersDefaultCellStyle.SelectionForeColor;
                     // Selected row headers use a bold copy of the row header font.
-                    font = new Font(RowHeadersDefaultCellStyle.Font.FontFamily, RowHeadersDefaultCellStyle.Font.Size, FontStyle.Bold,
+                    font = boldFont = new Font(RowHeadersDefaultCellStyle.Font.FontFamily, RowHeadersDefaultCellStyle.Font.Size, FontStyle.Bold,
                         RowHeadersDefaultCellStyle.Font.Unit, RowHeadersDefaultCellStyle.Font.GdiCharSet, RowHeadersDefaultCellStyle.Font.GdiVerticalFont);
                 }
                 else
@@ -477,6 +483,8 @@ namespace BrineLia.MiveMex
                     dataGridView.RowHeadersWidth = newWidth;
                 Rectangle headerBounds = new Rectangle(e.RowBounds.Left, e.RowBounds.Top, dataGridView.RowHeadersWidth, e.RowBounds.Height);
                 e.Graphics.DrawString(rowNumber, font, ColorConverters.ToBrush(fColor), headerBounds, centerFormat);
+                centerFormat.Dispose();
+                boldFont?.Dispose();
             }
         }
 
@@ -708,8 +716,13 @@ namespace BrineLia.MiveMex
         {
             if (disposing)
             {
-                // Only the references and handlers attached in the constructor are released here.
-                // Bound list handlers stay attached.
+                // The references and handlers attached in the constructor and to a bound list are
+                // released here.
+                if (_oldSource is IExtBindingList items)
+                {
+                    items.PreListChanged -= BList_PreListChanged;
+                    items.PostListChanged -= BList_PostListChanged;
+                }
                 DataContext = null;
                 ParentWPFControl = null;
                 CellPainting -= MyDataGridView_CellPainting;

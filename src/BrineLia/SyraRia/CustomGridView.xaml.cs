@@ -377,14 +377,24 @@ namespace BrineLia.SyraRia
         {
             CustomGridView customGridView = obj as CustomGridView;
             CustomGridView dependentGrid = customGridView.DependentCustomGrid as CustomGridView;
+            // The grid linked before stops driving this one.
+            CustomGridView oldGrid = ev.OldValue as CustomGridView;
+            if (oldGrid?.CustomDgv != null)
+            {
+                oldGrid.CustomDgv.Resize -= customGridView.DependentCustomDgv_Resize;
+                oldGrid.CustomDgv.ColumnWidthChanged -= customGridView.DependentCustomDgv_Resize;
+                oldGrid.CustomHorizontalScroll.ValueChanged -= customGridView.CustomHorizontalScroll_ValueChanged;
+            }
             // With these colours a selected cell in this grid draws black on white.
             customGridView.CustomDgv.BorderLinesBrush = new BrineLia.MiveMex.Thickness<System.Drawing.Brush>(ColorConverters.ToBrush(System.Drawing.Color.White));
             customGridView.CustomDgv.DefaultCellStyle.SelectionForeColor = System.Drawing.Color.Black;
             customGridView.CustomDgv.DefaultCellStyle.SelectionBackColor = System.Drawing.Color.White;
             customGridView.CustomDgv.RowHeadersDefaultCellStyle.SelectionBackColor = System.Drawing.Color.White;
-            // Expects DependentCustomGrid to be a CustomGridView with a live CustomDgv. After this
-            // runs, resizing that grid or any of its columns copies its column widths here, and
+            // Expects DependentCustomGrid to be null or a CustomGridView with a live CustomDgv. After
+            // this runs, resizing that grid or any of its columns copies its column widths here, and
             // moving its horizontal bar scrolls this grid.
+            if (dependentGrid == null)
+                return;
             dependentGrid.CustomDgv.Resize += customGridView.DependentCustomDgv_Resize;
             dependentGrid.CustomDgv.ColumnWidthChanged += customGridView.DependentCustomDgv_Resize;
 
@@ -409,9 +419,9 @@ namespace BrineLia.SyraRia
         {
             foreach (WinForms.DataGridViewColumn dgvColumn in (sender as CustomDataGridView).Columns)
             {
-                // Columns are matched by Name, so each column of the sender needs a column of the
-                // same name here. Columns[name] gives null for a name that is absent.
-                CustomDgv.Columns[dgvColumn.Name].Width = dgvColumn.Width;
+                // Columns are matched by Name; a column of the sender that is absent here is skipped.
+                if (CustomDgv.Columns.Contains(dgvColumn.Name))
+                    CustomDgv.Columns[dgvColumn.Name].Width = dgvColumn.Width;
             }
         }
         /// <summary>
@@ -550,6 +560,9 @@ namespace BrineLia.SyraRia
             this.CustomVerticalScroll.IsVisibleChanged += CustomVerticalScroll_IsVisibleChanged;
             this.CustomHorizontalScroll.IsVisibleChanged += CustomHorizontalScroll_IsVisibleChanged;
             this.Themes.CollectionChanged += Themes_CollectionChanged;
+            // The default list is one instance shared by every grid: each grid gets its own copy,
+            // and ThemesPropertyChanged moves the subscription above to it.
+            SetCurrentValue(ThemesProperty, new ObservableCollection<IThemeDataGridView>(this.Themes));
 
             CustomDgv = new CustomDataGridView(this, this.DataContext)
             {
@@ -634,9 +647,9 @@ namespace BrineLia.SyraRia
         public static System.Drawing.Font ToFont(System.Windows.Media.FontFamily fFamily, double fSize, System.Windows.FontStyle fStyle, System.Windows.FontWeight fWeight, TextDecorationCollection tDecorations)
         {
             // WPF sizes are in device-independent units of 1/96 inch, and this font is built in
-            // points of 1/72 inch. FontSize 12 becomes 9 pt and 16 becomes 12 pt. All family names
-            // are joined with commas into one name.
-            return new System.Drawing.Font(System.String.Join(",", fFamily.FamilyNames.Values), (float)(fSize / 96d * 72), ToStyle(fStyle, fWeight, tDecorations), System.Drawing.GraphicsUnit.Point);
+            // points of 1/72 inch. FontSize 12 becomes 9 pt and 16 becomes 12 pt. The family is
+            // named by its Source, such as "Segoe UI".
+            return new System.Drawing.Font(fFamily.Source, (float)(fSize / 96d * 72), ToStyle(fStyle, fWeight, tDecorations), System.Drawing.GraphicsUnit.Point);
         }
 
         private void ScrollsReinit()
@@ -820,7 +833,7 @@ namespace BrineLia.SyraRia
         private void OpenContextMenu(bool isMouse)
         {
             // The menu is rebuilt every time it opens, so the check marks match the current
-            // TypeTextSize and Theme. _contextMenuCell_Collapse later unhooks the items and drops
+            // TypeTextSize and Theme. _contextMenuCell_Collapse later unhooks the items and disposes
             // it.
             _contextMenuCell = new WinForms.ContextMenu();
             var posMenu = CustomDgv.PointToClient(WinForms.Cursor.Position);
@@ -947,6 +960,7 @@ namespace BrineLia.SyraRia
                 ClearEventContextMenu(menuItem);
             }
             _contextMenuCell.Collapse -= this._contextMenuCell_Collapse;
+            _contextMenuCell.Dispose();
             _contextMenuCell = null;
         }
         private void ExportToExcel_Click(object sender, EventArgs e)
@@ -1493,6 +1507,8 @@ namespace BrineLia.SyraRia
         {
             DependencyPropertyDescriptor dpd = DependencyPropertyDescriptor.FromProperty(CustomGridView.NameProperty, typeof(CustomGridView));
             dpd.RemoveValueChanged(this, OnNameChanged);
+            // Unhooks this grid from the grid it follows.
+            ClearValue(DependentCustomGridProperty);
             if (Themes != null)
             {
                 Themes.CollectionChanged -= Themes_CollectionChanged;

@@ -292,8 +292,9 @@ namespace BrineLia.SyraRia
                 return;
             if (IsDisposing)
             {
-                // Disposing the NotifyIcon removes it from the tray.
+                // Disposing the NotifyIcon removes it from the tray; the leave timer stops with it.
                 targetNotifyIcon.Dispose();
+                delayMouseLeaveEventTimer.Dispose();
             }
 
             _IsDisposed = true;

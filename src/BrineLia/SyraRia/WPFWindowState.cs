@@ -15,7 +15,8 @@ namespace BrineLia.SyraRia
 {
     /// <summary>
     /// Persists a WPF window's Top, Left, Width, Height and State through the base serializer.
-    /// Restoring runs once from SourceInitialized, and saving runs once from Closing.
+    /// Restoring runs once from SourceInitialized, and saving runs from every Closing, the last of
+    /// which is the real close.
     /// </summary>
     public class WPFWindowState : WindowStateSerializer
     {
@@ -444,6 +445,7 @@ namespace BrineLia.SyraRia
         {
             // Unsubscribes so this handler runs only once.
             _window.Closed -= new EventHandler(Window_Closed);
+            _window.Closing -= new System.ComponentModel.CancelEventHandler(Window_Closing);
 
             // Unknown why set nulled to a C# event ? 
             //  With Debug it can be more far... 
@@ -451,20 +453,15 @@ namespace BrineLia.SyraRia
             // https://stackoverflow.com/questions/28885997/closed-event-reoccurring-in-wpf-window-unnecesarily/28886437#28886437
             _window = null;
 
-            // The hook was already removed in Window_Closing, so disposing here cannot deliver
-            // further messages to HandleMessages.
+            // Removed only now: another Closing handler may cancel the close, and the window then
+            // keeps being tracked. Disposing cannot deliver further messages to HandleMessages.
+            this.m_source.RemoveHook(new HwndSourceHook(this.HandleMessages));
             m_source.Dispose();
             m_source = null;
         }
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            // Removed first so no message during closing changes the recorded bounds while they
-            // are being saved.
-            this.m_source.RemoveHook(new HwndSourceHook(this.HandleMessages));
-
-            _window.Closing -= new System.ComponentModel.CancelEventHandler(Window_Closing);
-
             WINDOWPLACEMENT placement = UIHelper.GetPlacement(this.Handle);
 
             Screen screen = System.Windows.Forms.Screen.FromHandle(this.Handle);
