@@ -231,7 +231,7 @@ namespace VisualLibrary.Controls
                                         // left, column 2 on the right.
                                         Grid.SetRow(_balloonPointer, 1);
                                         Grid.SetColumn(_balloonPointer, 0);
-                                        _balloonPointer.Margin = new Thickness(0, 0, BorderThickness.Top * (-1) - 1, 0);
+                                        _balloonPointer.Margin = new Thickness(0, 0, BorderThickness.Left * (-1) - 1, 0);
                                         break;
                                     case HorizontalAlignment.Right:
 
@@ -241,13 +241,13 @@ namespace VisualLibrary.Controls
                                         pathFigure.Segments.Add(new LineSegment(new Point(1, WidthPointer), true));
                                         pathFigure.Segments.Add(new LineSegment(new Point(0, WidthPointer), false));
                                         pathFigure.Segments.Add(new LineSegment(new Point(0, 0), false));
-                                        pathFigure.Segments.Add(new LineSegment(new Point(0, 0), false));
+                                        pathFigure.Segments.Add(new LineSegment(new Point(1, 0), false));
                                         pathFigure.Segments.Add(new LineSegment(new Point(HeightPointer + 1, WidthPointer / 2), true));
 
                                         _balloonPointer.StrokeThickness = BorderThickness.Right;    //Брать из баллуна
                                         Grid.SetRow(_balloonPointer, 1);
                                         Grid.SetColumn(_balloonPointer, 2);
-                                        _balloonPointer.Margin = new Thickness(BorderThickness.Top * (-1) - 1, 0, 0, 0);
+                                        _balloonPointer.Margin = new Thickness(BorderThickness.Right * (-1) - 1, 0, 0, 0);
                                         break;
                                 };
                                 break;
@@ -270,7 +270,7 @@ namespace VisualLibrary.Controls
                                         Grid.SetRow(_balloonPointer, 2);
                                         Grid.SetColumn(_balloonPointer, 1);
 
-                                        _balloonPointer.Margin = new Thickness(OffsetPointer, BorderThickness.Top * (-1) - 1, 0, 0);
+                                        _balloonPointer.Margin = new Thickness(OffsetPointer, BorderThickness.Bottom * (-1) - 1, 0, 0);
                                         break;
                                     case HorizontalAlignment.Center:
                                         pathFigure.StartPoint = new Point(WidthPointer / 2, HeightPointer + 1);
@@ -282,7 +282,7 @@ namespace VisualLibrary.Controls
 
                                         Grid.SetRow(_balloonPointer, 2);
                                         Grid.SetColumn(_balloonPointer, 1);
-                                        _balloonPointer.Margin = new Thickness(0, BorderThickness.Top * (-1) - 1, 0, 0);
+                                        _balloonPointer.Margin = new Thickness(0, BorderThickness.Bottom * (-1) - 1, 0, 0);
                                         break;
 
                                     case HorizontalAlignment.Right:
@@ -295,7 +295,7 @@ namespace VisualLibrary.Controls
 
                                         Grid.SetRow(_balloonPointer, 2);
                                         Grid.SetColumn(_balloonPointer, 1);
-                                        _balloonPointer.Margin = new Thickness(0, BorderThickness.Top * (-1) - 1, OffsetPointer, 0);
+                                        _balloonPointer.Margin = new Thickness(0, BorderThickness.Bottom * (-1) - 1, OffsetPointer, 0);
                                         break;
                                 };
                                 break;

@@ -331,10 +331,21 @@ namespace VisualLibrary.Controls
                     }
                 }
             }
-            // Only the Bottom and All cases add room here; the top margins stay zero.
+            // Top, Bottom and All add room at the edges they resize, as the width cases do.
             if (CanHeightResize)
             {
                 var center = HeightButtonResize / 2;
+
+                if (HeightResizeType == EHeightResizeType.Top || HeightResizeType == EHeightResizeType.All)
+                {
+                    top = center - BorderThickness.Top / 2;
+
+                    top2 = center + 5 - Padding.Top;
+                    if (top2 < 0)
+                    {
+                        top2 = 0;
+                    }
+                }
 
                 if (HeightResizeType == EHeightResizeType.Bottom || HeightResizeType == EHeightResizeType.All)
                 {

@@ -167,6 +167,8 @@ namespace VisualLibrary.Controls
                 _webBrowser.Navigating += _webBrowser_Navigating;
                 _webBrowser.Navigated += _webBrowser_Navigated;
             }
+            // The load CheckLoadHTML starts for a new template passes Navigating too.
+            _isNavigationProcess = false;
             CheckLoadHTML();
         }
 

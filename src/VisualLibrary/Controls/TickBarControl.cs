@@ -35,17 +35,21 @@ namespace VisualLibrary.Controls
                 ValueRatio = Size.Height * TickFrequency / (Maximum - Minimum);
             }
             int CurrentRatio = 0;
-            double LastValuePosition = 0;
+            // Ticks are counted, not summed, so a fractional frequency such as 0.1 gathers no
+            // rounding error; the small margin keeps the last tick of 0.3 / 0.1.
+            int steps = (int) ((Maximum - Minimum)/TickFrequency + 1e-9);
+            double LastValuePosition = double.MinValue;
 
             // A vertical bar puts the minimum at the bottom, so the index counts down from the top
-            // tick. LastValuePosition starts below the bar so the first label always draws.
+            // tick. LastValuePosition starts past the bar's start so the first label always draws.
             if (Size.Height > Size.Width)
             {
-                CurrentRatio = (int) ((Maximum - Minimum)/TickFrequency);
+                CurrentRatio = steps;
                 LastValuePosition = Size.Height + 10;
             }
-            for (double i = Minimum; i <= Maximum; i += TickFrequency)
+            for (int step = 0; step <= steps; step++)
             {
+                double i = Minimum + step * TickFrequency;
                 // A fixed en-US culture gives a period as decimal separator whatever the user
                 // settings are.
                 text = new FormattedText(i.ToString(), CultureInfo.GetCultureInfo("en-us"), FlowDirection.LeftToRight, new Typeface("Segoe UI"), 9, Fill);

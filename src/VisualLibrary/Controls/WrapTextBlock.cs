@@ -84,9 +84,9 @@ namespace VisualLibrary.Controls
 
         private void CheckTextInit()
         {
-            // Nothing happens until a Panel parent is known. Empty or whitespace text leaves the
-            // previous word blocks in place.
-            if (_isParentInit && !string.IsNullOrWhiteSpace(Text))
+            // Nothing happens until a Panel parent is known. Empty or whitespace text only removes
+            // the previous word blocks.
+            if (_isParentInit)
             {
                 // Old word blocks are removed first, so repeated text changes do not pile up in
                 // the panel.
@@ -99,7 +99,7 @@ namespace VisualLibrary.Controls
                 }
                 // Splitting on single spaces keeps empty entries, so a double space yields an
                 // empty block.
-                string[] words = Text.Split(' ');
+                string[] words = string.IsNullOrWhiteSpace(Text) ? new string[0] : Text.Split(' ');
                 texts = new TextBlock[words.Length];
                 for (int i = 0; i < words.Length; i++)
                 {
