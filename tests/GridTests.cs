@@ -74,6 +74,11 @@ namespace VisualLibrary.Tests
             Assert.InRange(colors[0].B, 188, 207);
             Assert.InRange(colors[1].B, 100, 166);
             Assert.NotEqual(colors[0], colors[1]);
+
+            // A cell with no width, away from the origin, keeps the default brush.
+            new CustomGridBlueGradientTheme().GetCellStyle(null, new Rectangle(10, 10, 0, 20), "", null, 0, 1, false,
+                out _, out var brush, out _, Color.Black, Brushes.White, null, ETypeTextSize.Smaller, true);
+            Assert.Same(Brushes.White, brush);
         }
 
         [Fact]

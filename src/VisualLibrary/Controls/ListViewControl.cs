@@ -156,7 +156,7 @@ namespace VisualLibrary.Controls
 				SetCurrentValue(IsSelectedAnyProperty, val);
 
 			//проверка выбранны ли все елементы
-			val = SelectedItems.Count == Items.Count;
+			val = Items.Count > 0 && SelectedItems.Count == Items.Count;
 			if (val != IsSelectedAll)
 				SetCurrentValue(IsSelectedAllProperty, val);
 
@@ -205,6 +205,8 @@ namespace VisualLibrary.Controls
 		public override void OnApplyTemplate()
 		{
 			base.OnApplyTemplate();
+			// What an earlier template wired is released first, so handlers never pile up.
+			ReleaseTemplateHandlers();
 
 			// Done after base.OnApplyTemplate so the template's ScrollViewer exists; without one,
 			// the scroll flags stay at their last values.
@@ -232,6 +234,38 @@ namespace VisualLibrary.Controls
 			// Containers may be generated after the selection changed, so first/last are
 			// re-evaluated when generation status changes.
 			ItemContainerGenerator.StatusChanged += ItemContainerGenerator_StatusChanged;
+			Unloaded += ListViewControl_Unloaded;
+		}
+
+		/// <summary>
+		/// Out of the tree the control lets go of its viewer and of the static descriptor table,
+		/// which would keep both alive; loaded again, it wires them anew and rereads the selection.
+		/// </summary>
+		void ListViewControl_Unloaded(object sender, RoutedEventArgs e)
+		{
+			ReleaseTemplateHandlers();
+			Loaded += ListViewControl_Loaded;
+		}
+
+		void ListViewControl_Loaded(object sender, RoutedEventArgs e)
+		{
+			Loaded -= ListViewControl_Loaded;
+			OnApplyTemplate();
+			CheckSelectedItems();
+		}
+
+		private void ReleaseTemplateHandlers()
+		{
+			if (scroll != null)
+			{
+				System.ComponentModel.DependencyPropertyDescriptor.FromProperty(ScrollViewer.ScrollableHeightProperty, typeof(ScrollViewer)).RemoveValueChanged(scroll, OnScrollableHeightPropertyChanged);
+				System.ComponentModel.DependencyPropertyDescriptor.FromProperty(ScrollViewer.ScrollableWidthProperty, typeof(ScrollViewer)).RemoveValueChanged(scroll, OnScrollableWidthPropertyChanged);
+				scroll.PreviewMouseWheel -= Scroll_PreviewMouseWheel;
+			}
+			System.ComponentModel.DependencyPropertyDescriptor.FromProperty(ListBox.SelectedItemsProperty, typeof(ListView)).RemoveValueChanged(this, OnSelectedItemsPropertyChanged);
+			SelectionChanged -= ListViewControl_SelectionChanged;
+			ItemContainerGenerator.StatusChanged -= ItemContainerGenerator_StatusChanged;
+			Unloaded -= ListViewControl_Unloaded;
 		}
 
 		void ItemContainerGenerator_StatusChanged(object sender, EventArgs e)

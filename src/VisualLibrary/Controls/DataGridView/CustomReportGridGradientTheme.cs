@@ -61,9 +61,9 @@ namespace VisualLibrary.Controls.DataGridView
             backBrush = defaultBackBrush;
             font = defaultFont;
 
-            // A gradient brush cannot be built over an empty rectangle, so empty cells keep the
-            // defaults. A negative row index, as used for header rows, also keeps them.
-            if (cellBounds.IsEmpty) return;
+            // A gradient brush cannot be built over a rectangle with no width or height, so such
+            // cells keep the defaults. A negative row index, as used for header rows, also keeps them.
+            if (cellBounds.Width <= 0 || cellBounds.Height <= 0) return;
             if (rowIndex < 0) return;
             //if row is selected.
             if (isSelected)

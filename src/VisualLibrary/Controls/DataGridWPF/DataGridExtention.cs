@@ -36,7 +36,7 @@ namespace VisualLibrary.Controls.DataGridWPF
                     // valid index into Columns, or the indexer throws.
                     if (cell == null && dataGrid != null)
                     {
-                        dataGrid.ScrollIntoView(rowContainer, dataGrid.Columns[column]);
+                        dataGrid.ScrollIntoView(rowContainer.Item, dataGrid.Columns[column]);
 
                         cell = presenter.ItemContainerGenerator.ContainerFromIndex(column) as DataGridCell;
                     }

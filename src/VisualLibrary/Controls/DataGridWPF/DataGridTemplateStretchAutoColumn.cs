@@ -70,7 +70,7 @@ namespace VisualLibrary.Controls.DataGridWPF
         /// <summary>
         /// Wires the events once, on the first property change after the column has a DataGrid
         /// owner whose template already holds a ScrollViewer; until then the check runs again on
-        /// every change.
+        /// every change. An unloaded grid releases them, and they are wired again the same way.
         /// </summary>
         protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
         {
@@ -83,6 +83,7 @@ namespace VisualLibrary.Controls.DataGridWPF
                     DataGridOwner.SizeChanged += new SizeChangedEventHandler(DataGridOwner_SizeChanged);
                     DataGridOwner.LayoutUpdated += new EventHandler(DataGridOwner_LayoutUpdated);
                     DataGridOwner.IsVisibleChanged += new DependencyPropertyChangedEventHandler(DataGridOwner_IsVisibleChanged);
+                    DataGridOwner.Unloaded += DataGridOwner_Unloaded;
 
                     var dpd = DependencyPropertyDescriptor.FromProperty(DataGridTemplateColumn.ActualWidthProperty, typeof(DataGridTemplateColumn));                    
                     dpd.AddValueChanged(this, OnChangeActualWidthProperty);
@@ -90,6 +91,22 @@ namespace VisualLibrary.Controls.DataGridWPF
             }
             base.OnPropertyChanged(e);
             
+        }
+
+        /// <summary>
+        /// The layout manager and the static descriptor table would otherwise keep a closed grid
+        /// and this column alive.
+        /// </summary>
+        void DataGridOwner_Unloaded(object sender, RoutedEventArgs e)
+        {
+            var grid = (DataGrid)sender;
+            grid.SizeChanged -= DataGridOwner_SizeChanged;
+            grid.LayoutUpdated -= DataGridOwner_LayoutUpdated;
+            grid.IsVisibleChanged -= DataGridOwner_IsVisibleChanged;
+            grid.Unloaded -= DataGridOwner_Unloaded;
+            DependencyPropertyDescriptor.FromProperty(DataGridTemplateColumn.ActualWidthProperty, typeof(DataGridTemplateColumn)).RemoveValueChanged(this, OnChangeActualWidthProperty);
+            isInit = false;
+            isLayoutInit = false;
         }
 
         void DataGridOwner_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)

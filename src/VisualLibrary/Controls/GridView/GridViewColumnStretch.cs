@@ -29,6 +29,13 @@ namespace VisualLibrary.Controls.GridView
             GridViewColumnStretch sender = d as GridViewColumnStretch;
             if (sender != null)
             {
+                // The events move from the old viewer to the new one; with none, setup waits.
+                if (sender.isInit && e.OldValue is ScrollViewer oldScroll)
+                {
+                    oldScroll.SizeChanged -= sender.Scroll_SizeChanged;
+                    oldScroll.ScrollChanged -= sender.OwnerScroll_ScrollChanged;
+                    sender.isInit = false;
+                }
                 sender.CheckAutoSize();
             }
         }
@@ -63,8 +70,8 @@ namespace VisualLibrary.Controls.GridView
             }
 
             _isJobAutoSize = true;
-            // The events are hooked only once. If the scroll viewer or grid is not yet available,
-            // setup is retried on the next call.
+            // The events are hooked once for each OwnerScroll. If the scroll viewer or grid is not
+            // yet available, setup is retried on the next call.
             if (!isInit)
             {
                 if (_ownerGrid == null)

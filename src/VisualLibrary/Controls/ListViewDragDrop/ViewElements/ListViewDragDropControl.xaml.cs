@@ -496,11 +496,13 @@ namespace VisualLibrary.Controls.ListViewDragDrop.ViewElements
 
         private void InitializeDragView(DrawingImage img)
         {
+            // A preview left open by a release outside the window is closed first.
+            DisposeDragView();
 
             Rect pos = GetAbsolutePlacement(draged, DragList, true);
 
-            // Grab offset inside the item. The preview and the mouse-move handler subtract it so
-            // the item stays under the same point of the cursor.
+            // Grab offset inside the item. The mouse-move handler subtracts it so the item stays
+            // under the same point of the cursor; the preview starts over the item itself.
             PosCorrect = Mouse.GetPosition(draged);
 
 
@@ -508,8 +510,8 @@ namespace VisualLibrary.Controls.ListViewDragDrop.ViewElements
             {
                 Width = img.Width,
                 Height = img.Height,
-                Top = pos.Top + PosCorrect.Y,
-                Left = pos.Left + PosCorrect.X
+                Top = pos.Top,
+                Left = pos.Left
 
             };
             DragView.imgAnimation.Source = img;
@@ -542,6 +544,7 @@ namespace VisualLibrary.Controls.ListViewDragDrop.ViewElements
                 DragView.MouseLeave -= DragView_MouseLeave;
                 DragView.imgAnimation.MouseWheel -= imgAnimation_MouseWheel;
                 DragView.Close();
+                DragView = null;
             }
         }
 

@@ -165,6 +165,10 @@ namespace VisualLibrary.Controls.ListViewDragDrop.ViewElements
 
         Storyboard storyboard;
         /// <summary>
+        /// Releases the caller waiting on the current storyboard.
+        /// </summary>
+        Action storyboardDone;
+        /// <summary>
         /// Blocks the calling thread until the collapse animation completes, polling every 100 ms.
         /// It must be called off the UI thread: on the UI thread the posted storyboard never runs
         /// and the loop never ends.
@@ -177,10 +181,13 @@ namespace VisualLibrary.Controls.ListViewDragDrop.ViewElements
                 if (storyboard != null)
                 {
                     // Stop any running add or remove animation first, so two storyboards never
-                    // animate MaxHeight at once.
+                    // animate MaxHeight at once. A stopped storyboard raises no Completed, so its
+                    // caller is released here.
                     storyboard.Stop();
+                    storyboardDone?.Invoke();
                 }
                 storyboard = new Storyboard();
+                storyboardDone = () => result = true;
                 // Animates MaxHeight from the current rendered height to 0 over 0.1 s, for example
                 // 40 to 0, so the item collapses.
                 var myDoubleAnimation = new DoubleAnimation(this.ActualHeight, 0, new Duration(TimeSpan.FromSeconds(0.1)));
@@ -212,8 +219,10 @@ namespace VisualLibrary.Controls.ListViewDragDrop.ViewElements
                 if (storyboard != null)
                 {
                     storyboard.Stop();
+                    storyboardDone?.Invoke();
                 }
                 storyboard = new Storyboard();
+                storyboardDone = () => result = true;
                 // The target is Double.MaxValue, so over 0.1 s MaxHeight jumps almost at once past
                 // any real height and the item shows at full size nearly immediately.
                 var myDoubleAnimation = new DoubleAnimation(0, Double.MaxValue, new Duration(TimeSpan.FromSeconds(0.1)));
