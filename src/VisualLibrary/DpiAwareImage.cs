@@ -280,6 +280,10 @@ namespace VisualLibrary
 					}
 					else
 					{
+						// A still image ends the animation of an earlier multi-frame one.
+						image.StopAnimation();
+						image.GifDecoder = null;
+						image.Animation = null;
 						image.Source = ImageUtils.ToBitmapSourceFromStream(image.BitmapSrc, ImageFormat.Png);
 					}
 				}

@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
@@ -41,7 +41,7 @@ namespace VisualLibrary
         // property change bookkeeping
         //
 
-        static HashSet<UIElement> HookedElements = new HashSet<UIElement>();
+        static ConditionalWeakTable<UIElement, object> HookedElements = new ConditionalWeakTable<UIElement, object>();
         /// <summary>
         /// Only FrameworkElements are tracked; other UIElements can carry the flag but are never
         /// added to the set.
@@ -57,9 +57,9 @@ namespace VisualLibrary
 
             if (GetIsActive(fe))
             {
-                // The set holds a strong reference, so an element stays reachable until IsActive
-                // is set back to false.
-                HookedElements.Add(fe);
+                // The table holds its elements weakly, so an element dropped from the tree with
+                // IsActive still set can be collected.
+                HookedElements.GetValue(fe, _ => null);
             }
             else
             {
@@ -82,7 +82,7 @@ namespace VisualLibrary
         {
             FrameworkElement fe = d as FrameworkElement;
 
-            if (fe == null || !HookedElements.Contains(fe))
+            if (fe == null || !HookedElements.TryGetValue(fe, out _))
             {
                 return baseValue;
             }

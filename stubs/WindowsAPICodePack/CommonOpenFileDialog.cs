@@ -12,7 +12,7 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
         Cancel,
     }
 
-    public class CommonOpenFileDialog
+    public class CommonOpenFileDialog : IDisposable
     {
         /// <summary>
         /// The common file dialogs exist from Windows Vista (NT 6.0) on.
@@ -42,6 +42,13 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
             }
             return result == DialogResult.OK ? CommonFileDialogResult.Ok
                 : result == DialogResult.Cancel ? CommonFileDialogResult.Cancel : CommonFileDialogResult.None;
+        }
+
+        /// <summary>
+        /// The stand-in's own dialog is released when ShowDialog returns, so nothing is left here.
+        /// </summary>
+        public void Dispose()
+        {
         }
 
         private class Owner : IWin32Window

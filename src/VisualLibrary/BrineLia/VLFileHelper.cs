@@ -43,6 +43,7 @@ namespace VisualLibrary.BrineLia
                 {
                     path = string.Empty;
                 }
+                fbd.Dispose();
             }
             else
             {

@@ -156,9 +156,9 @@ namespace VisualLibrary.Converters
                         result.Append(temp2.Substring(index + 1));
 
                     temp2 = result.ToString();
-                    // A second bound value replaces the marker as the symbol. For example, 12.5
-                    // with "EUR" and all parts in an en-US culture gives "EUR12.50".
-                    if (values.Length > 1)
+                    // A second bound value, when not null, replaces the marker as the symbol. For
+                    // example, 12.5 with "EUR" and all parts in an en-US culture gives "EUR12.50".
+                    if (values.Length > 1 && values[1] != null)
                         temp2 = temp2.Replace("$", values[1].ToString());
                     else
                         temp2 = temp2.Replace("$", currencySymbol);

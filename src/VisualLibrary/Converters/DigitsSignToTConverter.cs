@@ -25,8 +25,9 @@ namespace VisualLibrary.Converters
                 }
             }
             decimal number = 0;
-            // Unparsable text leaves 0. Zero, like any non-negative value, counts as Positive.
-            decimal.TryParse(value.ToString(), out number);
+            // A null value or unparsable text leaves 0. Zero, like any non-negative value, counts
+            // as Positive.
+            decimal.TryParse(value?.ToString(), out number);
             if (isInvert)
             {
                 return number >= 0 ? Negative : Positive;

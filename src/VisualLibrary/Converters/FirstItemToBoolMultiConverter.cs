@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 
@@ -20,11 +21,14 @@ namespace VisualLibrary.Converters
                 bool.TryParse((string)parameter, out invert);
             }
 
-            // Single throws unless exactly one ItemCollection and exactly one ListViewItem are
-            // among the bound values.
-            var list = values.Single(o => o is ItemCollection) as ItemCollection;
+            // SingleOrDefault throws if two ItemCollections or two ListViewItems are among the
+            // bound values. Before the sources resolve, the values are unset placeholders, and the
+            // binding falls back to its default.
+            var list = values.SingleOrDefault(o => o is ItemCollection) as ItemCollection;
 
-            var listviewItem = values.Single(o => o is ListViewItem) as ListViewItem;
+            var listviewItem = values.SingleOrDefault(o => o is ListViewItem) as ListViewItem;
+            if (list == null || listviewItem == null)
+                return DependencyProperty.UnsetValue;
 
             // Content missing from the list gives index -1, so false.
             var firstItem = list.IndexOf(listviewItem.Content) == 0;

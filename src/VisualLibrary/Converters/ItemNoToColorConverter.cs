@@ -34,7 +34,7 @@ namespace VisualLibrary.Converters
 		{
 			// This variant always starts each channel at the smaller of the two colours, so the
 			// direction of the gradient is lost.
-			double p = (double)nValue / (LastItemNo - FirstItemNo + 1);
+			double p = (double)(nValue - FirstItemNo + 1) / (LastItemNo - FirstItemNo + 1);
 
 			Color color = Colors.Red;
 
@@ -78,8 +78,8 @@ namespace VisualLibrary.Converters
 		public static Color GetTransitionalColor2(int nValue)
 		{
 			// p is the position over the item count. With FirstItemNo 1 and LastItemNo 10, item 5
-			// gives p = 5 / 10 = 0.5.
-			double p = (double)nValue / (LastItemNo - FirstItemNo + 1);
+			// gives p = 5 / 10 = 0.5; with 11 and 20, item 15 gives the same.
+			double p = (double)(nValue - FirstItemNo + 1) / (LastItemNo - FirstItemNo + 1);
 
 			Color color = Colors.Red;
 
@@ -89,16 +89,15 @@ namespace VisualLibrary.Converters
 			int diff_B = Math.Abs(ColorFrom.B - ColorTo.B);
 
 
-			// Alpha alone still starts from the smaller value, unlike R, G and B below.
-			if (ColorFrom.A >= ColorTo.A)
-				color.A = ColorTo.A;
+			// Every channel, alpha too, starts at ColorFrom and moves toward ColorTo.
+			color.A = ColorFrom.A;
+			if (ColorFrom.A <= ColorTo.A)
+				color.A += (byte)(diff_A * p);
 			else
-				color.A = ColorFrom.A;
-			color.A += (byte)(diff_A * p);
+				color.A -= (byte)(diff_A * p);
 
 
-			// Colour channels start at ColorFrom and move toward ColorTo. With R going from 200 to
-			// 100 and p = 0.5, the result is 200 - 50 = 150.
+			// With R going from 200 to 100 and p = 0.5, the result is 200 - 50 = 150.
 			color.R = ColorFrom.R;
 			if (ColorFrom.R <= ColorTo.R)
 				color.R += (byte)(diff_R * p);

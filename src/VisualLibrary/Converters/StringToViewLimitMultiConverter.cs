@@ -41,13 +41,12 @@ namespace VisualLibrary.Converters
                     var spacer = "";
 
                     // Drops two characters per pass and appends "..." after the first cut. Once
-                    // the text gets shorter than two characters, Substring throws and the catch
-                    // returns "NoNe".
+                    // the text gets shorter than two characters, the cutting stops.
                     while (true)
                     {
                         var size = this.MeasureString(temp + spacer, tb);
 
-                        if (size.Width > temp2 - offset)
+                        if (size.Width > temp2 - offset && temp.Length >= 2)
                             temp = temp.Substring(0, temp.Length - 2);
                         else
                             break;

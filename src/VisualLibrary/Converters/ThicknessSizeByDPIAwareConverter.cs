@@ -78,8 +78,9 @@ namespace VisualLibrary.Converters
                 //Проверяем 
                 double tempValue = 0;
                 // The same separator swap as in Convert, so text that went out as "12.5" reads
-                // back under any culture.
-                if (double.TryParse(value.ToString().Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator), out tempValue))
+                // back under any culture. No thousands separators, so a Thickness's "1,2,3,4"
+                // is not read as one number.
+                if (double.TryParse(value.ToString().Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.CurrentCulture, out tempValue))
                 {
                     //Получаем помощника по получению DPI
                     DawHelper dawHelper = new DawHelper();

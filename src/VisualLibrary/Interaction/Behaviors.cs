@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -19,9 +20,9 @@ namespace VisualLibrary.Interaction
         /// <summary>
         /// Maps each measured element to the elements whose MaxWidth follows its desired width. A
         /// key exists only while its list is non-empty, and only keys carry the SizeChanged
-        /// handler.
+        /// handler. Keys are held weakly, so a closed window's elements can be collected.
         /// </summary>
-        private static Dictionary<FrameworkElement, List<FrameworkElement>> MaxWidthWithDesiredSizeElements = new Dictionary<FrameworkElement, List<FrameworkElement>>();
+        private static ConditionalWeakTable<FrameworkElement, List<FrameworkElement>> MaxWidthWithDesiredSizeElements = new ConditionalWeakTable<FrameworkElement, List<FrameworkElement>>();
 
         public static readonly DependencyProperty MaxWidthWithDesiredSizeElementProperty =
             DependencyProperty.RegisterAttached("MaxWidthWithDesiredSizeElement", typeof(FrameworkElement),
@@ -40,8 +41,8 @@ namespace VisualLibrary.Interaction
         }
 
         /// <summary>
-        /// A source is in at most one list. It is first removed from every list it appears in, then
-        /// added under the new value. Removing the last source from a list also detaches the
+        /// A source is in at most one list, the one under its old value. It is first removed from
+        /// that list, then added under the new value. Removing the last source from a list also detaches the
         /// handler, so no empty list stays registered.
         /// </summary>
         private static void MaxWidthWithDesiredSizeElementPropertyChanged(
@@ -50,19 +51,18 @@ namespace VisualLibrary.Interaction
             var source = depObj as FrameworkElement;
             if (source == null) return;
 
-            var linksByValue = MaxWidthWithDesiredSizeElements.Where(
-                l => l.Value.Any(el => el == source)).ToArray();
+            var oldElement = e.OldValue as FrameworkElement;
+            List<FrameworkElement> oldLinks;
 
-            if (linksByValue.Any())
-                foreach (var link in linksByValue)
+            if (oldElement != null && MaxWidthWithDesiredSizeElements.TryGetValue(oldElement, out oldLinks))
+            {
+                oldLinks.Remove(source);
+                if (!oldLinks.Any())
                 {
-                    MaxWidthWithDesiredSizeElements[link.Key].Remove(source);
-                    if (!MaxWidthWithDesiredSizeElements[link.Key].Any())
-                    {
-                        link.Key.SizeChanged -= MaxWidthWithDesiredSizeElement_SizeChanged;
-                        MaxWidthWithDesiredSizeElements.Remove(link.Key);
-                    }
+                    oldElement.SizeChanged -= MaxWidthWithDesiredSizeElement_SizeChanged;
+                    MaxWidthWithDesiredSizeElements.Remove(oldElement);
                 }
+            }
 
             // A null or non-FrameworkElement value only clears the link, which the removal above
             // has already done.
@@ -71,12 +71,12 @@ namespace VisualLibrary.Interaction
             var element = e.NewValue as FrameworkElement;
             // The handler is attached once per key, when its list is created; later sources only
             // join the list.
-            if (!MaxWidthWithDesiredSizeElements.ContainsKey(element))
+            if (!MaxWidthWithDesiredSizeElements.TryGetValue(element, out _))
             {
                 element.SizeChanged += MaxWidthWithDesiredSizeElement_SizeChanged;
                 MaxWidthWithDesiredSizeElements.Add(element, new List<FrameworkElement>());
             }
-            MaxWidthWithDesiredSizeElements[element].Add(source);
+            MaxWidthWithDesiredSizeElements.GetValue(element, _ => null).Add(source);
         }
 
         private static void MaxWidthWithDesiredSizeElement_SizeChanged(object sender, EventArgs e)
@@ -92,7 +92,7 @@ namespace VisualLibrary.Interaction
             // MaxWidth does not accept negative values, so the width is clamped to zero.
             if (width < 0) width = 0;
 
-            foreach (var link in MaxWidthWithDesiredSizeElements[element])
+            foreach (var link in MaxWidthWithDesiredSizeElements.GetValue(element, _ => null))
             {
                 link.MaxWidth = width;
             }
@@ -276,10 +276,11 @@ namespace VisualLibrary.Interaction
             var eventArg = new MouseWheelEventArgs(e.MouseDevice, e.Timestamp, e.Delta)
             { RoutedEvent = UIElement.MouseWheelEvent };
 
-            // the sender in this case should be our targetElement, so raise the event on it
-            var targetElement = sender as UIElement;
-            if (targetElement != null)
-                targetElement.RaiseEvent(eventArg);
+            // the sender is our targetElement; the event goes on from its parent, so the
+            // element's own wheel handling does not run
+            var parent = System.Windows.Media.VisualTreeHelper.GetParent((DependencyObject)sender) as UIElement;
+            if (parent != null)
+                parent.RaiseEvent(eventArg);
         }
 
         #endregion IgnoreMouseWheel
@@ -320,7 +321,8 @@ namespace VisualLibrary.Interaction
         private static readonly PropertyPath TextPropertyPath = new PropertyPath("Text");
 
         /// <summary>
-        /// Only TextBlocks get the proxy binding, and only once. Other elements just pass the
+        /// Only TextBlocks get the proxy binding, and only once; a later change recases the text
+        /// the Text binding brings again, or else the text shown. Other elements just pass the
         /// inherited value on.
         /// </summary>
         private static void OnCharacterCasingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -331,6 +333,11 @@ namespace VisualLibrary.Interaction
             {
                 BindingOperations.SetBinding(textBlock, TextProxyProperty,
                     new Binding { Path = TextPropertyPath, RelativeSource = RelativeSource.Self, Mode = BindingMode.OneWay });
+            }
+            else if (textBlock != null)
+            {
+                BindingOperations.GetBindingExpression(textBlock, TextBlock.TextProperty)?.UpdateTarget();
+                textBlock.SetCurrentValue(TextBlock.TextProperty, Format(textBlock.Text, GetCharacterCasing(textBlock)));
             }
         }
 
