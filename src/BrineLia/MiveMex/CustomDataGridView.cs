@@ -119,6 +119,7 @@ namespace BrineLia.MiveMex
             RowHeadersDefaultCellStyle.Padding = new System.Windows.Forms.Padding(RowHeadersWidth);
             RowsDefaultCellStyle.BackColor = Color.White;
             RowsDefaultCellStyle.SelectionBackColor = Color.LightGray;
+            RowsDefaultCellStyle.SelectionForeColor = Color.Black;
             // Data cells are painted from DefaultCellStyle's selection colours.
             DefaultCellStyle.SelectionBackColor = Color.LightGray;
             DefaultCellStyle.SelectionForeColor = Color.Black;
