@@ -42,8 +42,8 @@ namespace VisualLibrary.Interaction
 
         /// <summary>
         /// A source is in at most one list, the one under its old value. It is first removed from
-        /// that list, then added under the new value. Removing the last source from a list also detaches the
-        /// handler, so no empty list stays registered.
+        /// that list, then added under the new value. Removing the last source from a list also
+        /// detaches the handler, so no empty list stays registered.
         /// </summary>
         private static void MaxWidthWithDesiredSizeElementPropertyChanged(
             DependencyObject depObj, DependencyPropertyChangedEventArgs e)
@@ -71,18 +71,21 @@ namespace VisualLibrary.Interaction
             var element = e.NewValue as FrameworkElement;
             // The handler is attached once per key, when its list is created; later sources only
             // join the list.
-            if (!MaxWidthWithDesiredSizeElements.TryGetValue(element, out _))
+            List<FrameworkElement> links;
+            if (!MaxWidthWithDesiredSizeElements.TryGetValue(element, out links))
             {
                 element.SizeChanged += MaxWidthWithDesiredSizeElement_SizeChanged;
-                MaxWidthWithDesiredSizeElements.Add(element, new List<FrameworkElement>());
+                links = new List<FrameworkElement>();
+                MaxWidthWithDesiredSizeElements.Add(element, links);
             }
-            MaxWidthWithDesiredSizeElements.GetValue(element, _ => null).Add(source);
+            links.Add(source);
         }
 
         private static void MaxWidthWithDesiredSizeElement_SizeChanged(object sender, EventArgs e)
         {
             var element = sender as FrameworkElement;
-            if (element == null) return;
+            List<FrameworkElement> links;
+            if (element == null || !MaxWidthWithDesiredSizeElements.TryGetValue(element, out links)) return;
             // Measuring with unbounded space gives the natural width rather than the width layout
             // assigned. A label that wants 120 px caps its sources at MaxWidth 120 even when it is
             // laid out at 200.
@@ -92,7 +95,7 @@ namespace VisualLibrary.Interaction
             // MaxWidth does not accept negative values, so the width is clamped to zero.
             if (width < 0) width = 0;
 
-            foreach (var link in MaxWidthWithDesiredSizeElements.GetValue(element, _ => null))
+            foreach (var link in links)
             {
                 link.MaxWidth = width;
             }
