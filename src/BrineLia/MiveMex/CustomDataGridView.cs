@@ -290,14 +290,14 @@ namespace BrineLia.MiveMex
                 }
                 // A 7-pixel margin plus vertical padding is added. For example, a 15px text height
                 // with no padding gives a 22px header.
-                int headerHeight1 = fSize.Height + 7 + ColumnHeadersDefaultCellStyle.Padding.Top + ColumnHeadersDefaultCellStyle.Padding.Bottom;
+                int headerHeight = fSize.Height + 7 + ColumnHeadersDefaultCellStyle.Padding.Top + ColumnHeadersDefaultCellStyle.Padding.Bottom;
                 // Any exception from setting ColumnHeadersHeight is swallowed, and the old height
                 // stays.
                 try
                 {
-                    if (ColumnHeadersHeight != headerHeight1)
+                    if (ColumnHeadersHeight != headerHeight)
                     {
-                        ColumnHeadersHeight = headerHeight1;
+                        ColumnHeadersHeight = headerHeight;
                     }
                 }
                 catch (Exception) { }
@@ -342,22 +342,22 @@ namespace BrineLia.MiveMex
         {
             if (_oldSource != null)
             {
-                IExtBindingList oldItems1 = _oldSource as IExtBindingList;
-                if (oldItems1 != null)
+                IExtBindingList oldItems = _oldSource as IExtBindingList;
+                if (oldItems != null)
                 {
-                    oldItems1.PreListChanged -= BList_PreListChanged;
-                    oldItems1.PostListChanged -= BList_PostListChanged;
+                    oldItems.PreListChanged -= BList_PreListChanged;
+                    oldItems.PostListChanged -= BList_PostListChanged;
                 }
             }
             // This stores the current source so the next change can detach from it.
             _oldSource = DataSource;
             if (_oldSource != null)
             {
-                IExtBindingList newItems1 = _oldSource as IExtBindingList;
-                if (newItems1 != null)
+                IExtBindingList newItems = _oldSource as IExtBindingList;
+                if (newItems != null)
                 {
-                    newItems1.PreListChanged += BList_PreListChanged;
-                    newItems1.PostListChanged += BList_PostListChanged;
+                    newItems.PreListChanged += BList_PreListChanged;
+                    newItems.PostListChanged += BList_PostListChanged;
                 }
             }
             base.OnDataSourceChanged(e);
@@ -599,8 +599,8 @@ namespace BrineLia.MiveMex
 
                 // GetBorderLine returns new Pens, which the using block disposes after drawing. An
                 // override must return Pens that are not shared elsewhere.
-                var brush = cdgv.GetBorderLine(this, e.ColumnIndex > -1 ? Columns[e.ColumnIndex].Name : "", e.ColumnIndex, e.RowIndex, e.ColumnIndex > -1 && e.RowIndex > -1 ? this[e.ColumnIndex, e.RowIndex].Selected : false, borderLineBrush, borderLineWidth, isTemplateApplied);
-                using (brush)
+                var borderPens = cdgv.GetBorderLine(this, e.ColumnIndex > -1 ? Columns[e.ColumnIndex].Name : "", e.ColumnIndex, e.RowIndex, e.ColumnIndex > -1 && e.RowIndex > -1 ? this[e.ColumnIndex, e.RowIndex].Selected : false, borderLineBrush, borderLineWidth, isTemplateApplied);
+                using (borderPens)
                 {
                     Point p1 = new Point(e.CellBounds.Left, e.CellBounds.Top);
                     Point p2 = new Point(e.CellBounds.Right - 1, e.CellBounds.Top);
@@ -610,22 +610,22 @@ namespace BrineLia.MiveMex
                     // default widths (0, 0, 0.5, 0.5), only the right and bottom lines appear.
                     if (e.ColumnIndex > -1 & e.RowIndex > -1)
                     {
-                        if (brush.Left.Width > 0)
-                            e.Graphics.DrawLine(brush.Left, p4, p1);
-                        if (brush.Top.Width > 0)
-                            e.Graphics.DrawLine(brush.Top, p1, p2);
-                        if (brush.Right.Width > 0)
-                            e.Graphics.DrawLine(brush.Right, p2, p3);
-                        if (brush.Bottom.Width > 0)
-                            e.Graphics.DrawLine(brush.Bottom, p3, p4);
+                        if (borderPens.Left.Width > 0)
+                            e.Graphics.DrawLine(borderPens.Left, p4, p1);
+                        if (borderPens.Top.Width > 0)
+                            e.Graphics.DrawLine(borderPens.Top, p1, p2);
+                        if (borderPens.Right.Width > 0)
+                            e.Graphics.DrawLine(borderPens.Right, p2, p3);
+                        if (borderPens.Bottom.Width > 0)
+                            e.Graphics.DrawLine(borderPens.Bottom, p3, p4);
                     }
                     // Header cells get a solid bottom line and a right edge that fades from the
                     // border colour to the header back colour.
                     if (e.RowIndex == -1)
                     {
                         if (e.ColumnIndex > -1)
-                            e.Graphics.DrawLine(brush.Bottom, p3, p4);
-                        using (var bBrush = new LinearGradientBrush(new Point(0, (int)(p3.Y * 1.5)), new Point(0, 0), brush.Bottom.Color, ColumnHeadersDefaultCellStyle.BackColor))
+                            e.Graphics.DrawLine(borderPens.Bottom, p3, p4);
+                        using (var bBrush = new LinearGradientBrush(new Point(0, (int)(p3.Y * 1.5)), new Point(0, 0), borderPens.Bottom.Color, ColumnHeadersDefaultCellStyle.BackColor))
                         using (var bPen = new Pen(bBrush))
                             e.Graphics.DrawLine(bPen, p3, p2);
                     }
@@ -634,8 +634,8 @@ namespace BrineLia.MiveMex
                     if (e.ColumnIndex == -1)
                     {
                         if (e.RowIndex > -1)
-                            e.Graphics.DrawLine(brush.Right, p2, p3);
-                        using (var bBrush = new LinearGradientBrush(new Point((int)(p3.X * 1.5), 0), new Point(-1, 0), brush.Right.Color, ColumnHeadersDefaultCellStyle.BackColor))
+                            e.Graphics.DrawLine(borderPens.Right, p2, p3);
+                        using (var bBrush = new LinearGradientBrush(new Point((int)(p3.X * 1.5), 0), new Point(-1, 0), borderPens.Right.Color, ColumnHeadersDefaultCellStyle.BackColor))
                         using (var bPen = new Pen(bBrush))
                             e.Graphics.DrawLine(bPen, p3, p4);
                     }

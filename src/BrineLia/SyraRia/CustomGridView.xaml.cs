@@ -124,8 +124,8 @@ namespace BrineLia.SyraRia
 
                     // Picks the middle displayed column. With 5 displayed columns that is position
                     // 2, the third. With 4 it is also position 2 (4 / 2 = 2).
-                    int toogid = colDispcount / 2;
-                    displayedCellIndex = displayedVisibleColumns.ElementAt(toogid).Index;
+                    int middleIndex = colDispcount / 2;
+                    displayedCellIndex = displayedVisibleColumns.ElementAt(middleIndex).Index;
                 }
                 return displayedCellIndex;
             }
@@ -141,7 +141,7 @@ namespace BrineLia.SyraRia
         /// <summary>
         /// Resert Scroll Vertical.
         /// </summary>
-        public static readonly DependencyProperty IsResetToFirstRowByClickColumnHeaderProperty = DependencyProperty.Register("IsResetToFirstRowByClickColumnHeader", typeof(bool), typeof(CustomGridView), new UIPropertyMetadata((bool)true));
+        public static readonly DependencyProperty IsResetToFirstRowByClickColumnHeaderProperty = DependencyProperty.Register("IsResetToFirstRowByClickColumnHeader", typeof(bool), typeof(CustomGridView), new UIPropertyMetadata(true));
         /// <summary>
         /// ResetScrollVertical.
         /// </summary>
@@ -153,7 +153,7 @@ namespace BrineLia.SyraRia
         /// <summary>
         /// ResetScrollVertical.
         /// </summary>
-        public static readonly DependencyProperty IsResetVerticalScrollByDataSourceChangeProperty = DependencyProperty.Register("IsResetVerticalScrollByDataSourceChange", typeof(bool), typeof(CustomGridView), new UIPropertyMetadata((bool)true));
+        public static readonly DependencyProperty IsResetVerticalScrollByDataSourceChangeProperty = DependencyProperty.Register("IsResetVerticalScrollByDataSourceChange", typeof(bool), typeof(CustomGridView), new UIPropertyMetadata(true));
         /// <summary>
         /// ResetScrollHorizontal.
         /// </summary>
@@ -165,7 +165,7 @@ namespace BrineLia.SyraRia
         /// <summary>
         /// IsResetScrollHorizontal.
         /// </summary>
-        public static readonly DependencyProperty IsResetHorizontalScrollByDataSourceChangeProperty = DependencyProperty.Register("IsResetHorizontalScrollByDataSourceChange", typeof(bool), typeof(CustomGridView), new UIPropertyMetadata((bool)false));
+        public static readonly DependencyProperty IsResetHorizontalScrollByDataSourceChangeProperty = DependencyProperty.Register("IsResetHorizontalScrollByDataSourceChange", typeof(bool), typeof(CustomGridView), new UIPropertyMetadata(false));
         /// <summary>
         /// DataSource.
         /// </summary>
@@ -202,7 +202,7 @@ namespace BrineLia.SyraRia
         /// <summary>
         /// RowHeadersVisible.
         /// </summary>
-        public static readonly DependencyProperty RowHeadersVisibleProperty = DependencyProperty.Register("RowHeadersVisible", typeof(bool), typeof(CustomGridView), new UIPropertyMetadata((bool)true, RowHeadersVisiblePropertyChanged));
+        public static readonly DependencyProperty RowHeadersVisibleProperty = DependencyProperty.Register("RowHeadersVisible", typeof(bool), typeof(CustomGridView), new UIPropertyMetadata(true, RowHeadersVisiblePropertyChanged));
         private static void RowHeadersVisiblePropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
             CustomGridView customGridView = obj as CustomGridView;
@@ -222,7 +222,7 @@ namespace BrineLia.SyraRia
         /// <summary>
         /// ColumnHeadersVisible.
         /// </summary>
-        public static readonly DependencyProperty ColumnHeadersVisibleProperty = DependencyProperty.Register("ColumnHeadersVisible", typeof(bool), typeof(CustomGridView), new UIPropertyMetadata((bool)true, ColumnHeadersVisiblePropertyChanged));
+        public static readonly DependencyProperty ColumnHeadersVisibleProperty = DependencyProperty.Register("ColumnHeadersVisible", typeof(bool), typeof(CustomGridView), new UIPropertyMetadata(true, ColumnHeadersVisiblePropertyChanged));
         private static void ColumnHeadersVisiblePropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
             CustomGridView customGridView = obj as CustomGridView;
@@ -242,7 +242,7 @@ namespace BrineLia.SyraRia
         /// <summary>
         /// GridVisibleProperty.
         /// </summary>
-        public static readonly DependencyProperty GridVisibleProperty = DependencyProperty.Register("GridVisible", typeof(bool), typeof(CustomGridView), new UIPropertyMetadata((bool)true, GridVisiblePropertyChanged));
+        public static readonly DependencyProperty GridVisibleProperty = DependencyProperty.Register("GridVisible", typeof(bool), typeof(CustomGridView), new UIPropertyMetadata(true, GridVisiblePropertyChanged));
         private static void GridVisiblePropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
             CustomGridView customGridView = obj as CustomGridView;
@@ -264,7 +264,7 @@ namespace BrineLia.SyraRia
         /// <summary>
         /// IsCellColoredProperty.
         /// </summary>
-        public static readonly DependencyProperty IsCellColoredProperty = DependencyProperty.Register("IsCellColored", typeof(bool), typeof(CustomGridView), new UIPropertyMetadata((bool)true, IsCellColoredPropertyChanged));
+        public static readonly DependencyProperty IsCellColoredProperty = DependencyProperty.Register("IsCellColored", typeof(bool), typeof(CustomGridView), new UIPropertyMetadata(true, IsCellColoredPropertyChanged));
         private static void IsCellColoredPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
             CustomGridView customGridView = obj as CustomGridView;
@@ -284,7 +284,7 @@ namespace BrineLia.SyraRia
         /// <summary>
         /// IsRowHeaderTextVisibleProperty.
         /// </summary>
-        public static readonly DependencyProperty IsRowHeaderTextVisibleProperty = DependencyProperty.Register("IsRowHeaderTextVisible", typeof(bool), typeof(CustomGridView), new UIPropertyMetadata((bool)true, IsRowHeaderTextVisiblePropertyChanged));
+        public static readonly DependencyProperty IsRowHeaderTextVisibleProperty = DependencyProperty.Register("IsRowHeaderTextVisible", typeof(bool), typeof(CustomGridView), new UIPropertyMetadata(true, IsRowHeaderTextVisiblePropertyChanged));
         private static void IsRowHeaderTextVisiblePropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
             CustomGridView customGridView = obj as CustomGridView;
@@ -304,7 +304,7 @@ namespace BrineLia.SyraRia
         /// <summary>
         /// IsScrollsVisibleProperty.
         /// </summary>
-        public static readonly DependencyProperty IsScrollsVisibleProperty = DependencyProperty.Register("IsScrollsVisible", typeof(bool), typeof(CustomGridView), new UIPropertyMetadata((bool)true));
+        public static readonly DependencyProperty IsScrollsVisibleProperty = DependencyProperty.Register("IsScrollsVisible", typeof(bool), typeof(CustomGridView), new UIPropertyMetadata(true));
         /// <summary>
         /// IsHorizontalScrollVisible.
         /// </summary>
@@ -316,7 +316,7 @@ namespace BrineLia.SyraRia
         /// <summary>
         /// IsHorizontalScrollVisible.
         /// </summary>
-        public static readonly DependencyProperty IsHorizontalScrollVisibleProperty = DependencyProperty.Register("IsHorizontalScrollVisible", typeof(bool), typeof(CustomGridView), new UIPropertyMetadata((bool)true));
+        public static readonly DependencyProperty IsHorizontalScrollVisibleProperty = DependencyProperty.Register("IsHorizontalScrollVisible", typeof(bool), typeof(CustomGridView), new UIPropertyMetadata(true));
         /// <summary>
         /// IsVerticalScrollVisible.
         /// </summary>
@@ -328,7 +328,7 @@ namespace BrineLia.SyraRia
         /// <summary>
         /// IsVerticalScrollVisible.
         /// </summary>
-        public static readonly DependencyProperty IsVerticalScrollVisibleProperty = DependencyProperty.Register("IsVerticalScrollVisible", typeof(bool), typeof(CustomGridView), new UIPropertyMetadata((bool)true));
+        public static readonly DependencyProperty IsVerticalScrollVisibleProperty = DependencyProperty.Register("IsVerticalScrollVisible", typeof(bool), typeof(CustomGridView), new UIPropertyMetadata(true));
         /// <summary>
         /// IsVerticalScrollHiddenReserveViewSpace.
         /// </summary>
@@ -340,7 +340,7 @@ namespace BrineLia.SyraRia
         /// <summary>
         /// IsVerticalScrollHiddenReserveViewSpace.
         /// </summary>
-        public static readonly DependencyProperty IsVerticalScrollHiddenReserveViewSpaceProperty = DependencyProperty.Register("IsVerticalScrollHiddenReserveViewSpace", typeof(bool), typeof(CustomGridView), new UIPropertyMetadata((bool)false, IsScrollHiddenReserveViewSpacePropertyChanged));
+        public static readonly DependencyProperty IsVerticalScrollHiddenReserveViewSpaceProperty = DependencyProperty.Register("IsVerticalScrollHiddenReserveViewSpace", typeof(bool), typeof(CustomGridView), new UIPropertyMetadata(false, IsScrollHiddenReserveViewSpacePropertyChanged));
         /// <summary>
         /// IsHorizontalScrollHiddenReserveViewSpace.
         /// </summary>
@@ -352,7 +352,7 @@ namespace BrineLia.SyraRia
         /// <summary>
         /// IsHorizontalScrollHiddenReserveViewSpace.
         /// </summary>
-        public static readonly DependencyProperty IsHorizontalScrollHiddenReserveViewSpaceProperty = DependencyProperty.Register("IsHorizontalScrollHiddenReserveViewSpace", typeof(bool), typeof(CustomGridView), new UIPropertyMetadata((bool)false, IsScrollHiddenReserveViewSpacePropertyChanged));
+        public static readonly DependencyProperty IsHorizontalScrollHiddenReserveViewSpaceProperty = DependencyProperty.Register("IsHorizontalScrollHiddenReserveViewSpace", typeof(bool), typeof(CustomGridView), new UIPropertyMetadata(false, IsScrollHiddenReserveViewSpacePropertyChanged));
 
         private static void IsScrollHiddenReserveViewSpacePropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs ev)
         {
@@ -468,38 +468,38 @@ namespace BrineLia.SyraRia
         /// Themes.
         /// </summary>
         public static readonly DependencyProperty ThemesProperty = DependencyProperty.Register("Themes", typeof(ObservableCollection<IThemeDataGridView>), typeof(CustomGridView), new UIPropertyMetadata(new ObservableCollection<IThemeDataGridView> {
-                  new CustomGridBlueGradientTheme() as IThemeDataGridView,
-          new CustomGridBrownGradientTheme() as IThemeDataGridView,
-          new CustomGridGreenGradientTheme() as IThemeDataGridView,
-          new CustomGridTealGradientTheme() as IThemeDataGridView,
-          new CustomGridWhiteGradientTheme() as IThemeDataGridView,
-          null as IThemeDataGridView,
+                  new CustomGridBlueGradientTheme(),
+          new CustomGridBrownGradientTheme(),
+          new CustomGridGreenGradientTheme(),
+          new CustomGridTealGradientTheme(),
+          new CustomGridWhiteGradientTheme(),
+          null,
           new CustomGridBlackTheme() ,
           new CustomGridWhiteTheme(),
           new CustomGridBlueTheme(),
           new CustomGridGreenTheme(),
           new CustomGridBrownTheme(),
-          null as IThemeDataGridView,
+          null,
           new CustomGridWetAsphaltStripesTheme()}, ThemesPropertyChanged
           ));
         private static void ThemesPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            CustomGridView graphLinear = d as CustomGridView;
-            if (graphLinear != null)
+            CustomGridView customGridView = d as CustomGridView;
+            if (customGridView != null)
             {
                 // Moves the CollectionChanged subscription to the new collection. A selected Theme
                 // that the new list no longer contains is dropped.
                 if (e.OldValue is INotifyCollectionChanged)
                 {
-                    ((INotifyCollectionChanged)e.OldValue).CollectionChanged -= graphLinear.Themes_CollectionChanged;
+                    ((INotifyCollectionChanged)e.OldValue).CollectionChanged -= customGridView.Themes_CollectionChanged;
                 }
                 if (e.NewValue is INotifyCollectionChanged)
                 {
-                    ((INotifyCollectionChanged)e.NewValue).CollectionChanged += graphLinear.Themes_CollectionChanged;
+                    ((INotifyCollectionChanged)e.NewValue).CollectionChanged += customGridView.Themes_CollectionChanged;
                 }
-                if (graphLinear.Theme != null && !graphLinear.Themes.Contains(graphLinear.Theme))
+                if (customGridView.Theme != null && !customGridView.Themes.Contains(customGridView.Theme))
                 {
-                    graphLinear.Theme = null;
+                    customGridView.Theme = null;
                 }
             }
         }
@@ -518,11 +518,11 @@ namespace BrineLia.SyraRia
           );
         private static void ThemePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            CustomGridView graphLinear = d as CustomGridView;
+            CustomGridView customGridView = d as CustomGridView;
             // The inequality check avoids assigning the same theme to the inner grid again.
-            if (graphLinear != null && graphLinear.CustomDgv != null && graphLinear.CustomDgv.Theme != graphLinear.Theme)
+            if (customGridView != null && customGridView.CustomDgv != null && customGridView.CustomDgv.Theme != customGridView.Theme)
             {
-                graphLinear.CustomDgv.Theme = graphLinear.Theme;
+                customGridView.CustomDgv.Theme = customGridView.Theme;
 
             }
         }
@@ -541,10 +541,10 @@ namespace BrineLia.SyraRia
           );
         private static void TypeTextSizePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            CustomGridView graphLinear = d as CustomGridView;
-            if (graphLinear != null && graphLinear.CustomDgv != null && graphLinear.CustomDgv.TypeTextSize != graphLinear.TypeTextSize)
+            CustomGridView customGridView = d as CustomGridView;
+            if (customGridView != null && customGridView.CustomDgv != null && customGridView.CustomDgv.TypeTextSize != customGridView.TypeTextSize)
             {
-                graphLinear.CustomDgv.TypeTextSize = graphLinear.TypeTextSize;
+                customGridView.CustomDgv.TypeTextSize = customGridView.TypeTextSize;
 
             }
         }
@@ -706,7 +706,7 @@ namespace BrineLia.SyraRia
                 // scale, with a floor of 1 (100 pixels). Five visible columns totalling 1200
                 // pixels give 240 pixels, so the step is 2.4. Columns averaging 60 pixels give
                 // 0.6, which is raised to 1.
-                double smallChange = (CustomDgv.Columns.GetColumnCount(WinForms.DataGridViewElementStates.Visible) > 0) ? ((double)CustomDgv.Columns.GetColumnsWidth(WinForms.DataGridViewElementStates.Visible) / (double)CustomDgv.Columns.GetColumnCount(WinForms.DataGridViewElementStates.Visible) / 100d) : 0;
+                double smallChange = (CustomDgv.Columns.GetColumnCount(WinForms.DataGridViewElementStates.Visible) > 0) ? ((double)CustomDgv.Columns.GetColumnsWidth(WinForms.DataGridViewElementStates.Visible) / CustomDgv.Columns.GetColumnCount(WinForms.DataGridViewElementStates.Visible) / 100d) : 0;
                 CustomHorizontalScroll.SmallChange = smallChange > 1 ? smallChange : 1;
                 CustomHorizontalScroll.Maximum = maximum;
             }
@@ -891,7 +891,7 @@ namespace BrineLia.SyraRia
 
                 // The "no theme" item carries a null Tag, which Theme_Click turns into Theme =
                 // null.
-                menuItem = new WinForms.MenuItem() { Text = VisualLibrary.Properties.ResourcesOverall.NoTheme, Checked = this.Theme == null, Tag = null as IThemeDataGridView };
+                menuItem = new WinForms.MenuItem() { Text = VisualLibrary.Properties.ResourcesOverall.NoTheme, Checked = this.Theme == null, Tag = null };
                 menuItem.Click += this.Theme_Click;
                 menuThemes.MenuItems.Add(menuItem);
                 menuThemes.MenuItems.Add("-");
