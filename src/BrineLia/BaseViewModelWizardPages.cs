@@ -1,4 +1,3 @@
-using BrineLia;
 using System;
 using System.Collections.Generic;
 using System.Linq;

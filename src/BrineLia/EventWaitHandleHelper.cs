@@ -87,7 +87,7 @@ namespace BrineLia
                 // The Global prefix makes the name visible across sessions. isCreate is true only
                 // if this call created the event; otherwise another process already holds it.
                 _waitObject = new EventWaitHandle(false, EventResetMode.ManualReset,
-                 string.Format(@"Global\" + _globalNameLock),
+                 @"Global\" + _globalNameLock,
                  out isCreate, EwhSecurity);
             }
             catch (Exception)

@@ -33,9 +33,7 @@ namespace BrineLia
         public static System.Drawing.Color ToGrayscaleColor(this System.Drawing.Color color)
         {
             byte rgb = ToGrayscaleColor(color.R, color.G, color.B);
-            System.Drawing.Color gs = System.Drawing.Color.FromArgb
-                ((int)color.A, (int)rgb, (int)rgb, (int)rgb);
-            return gs;
+            return System.Drawing.Color.FromArgb(color.A, rgb, rgb, rgb);
         }
 
         /// <summary>
@@ -45,9 +43,7 @@ namespace BrineLia
         public static byte ToGrayscaleColor(byte r, byte g, byte b)
         {
             // http://en.wikipedia.org/wiki/Grayscale
-            byte rgb = (byte)((double)r * 0.3 + (double)g * 0.59 + (double)b * 0.11);
-
-            return rgb;
+            return (byte)(r * 0.3 + g * 0.59 + b * 0.11);
         }
 
         /// <summary>
