@@ -174,14 +174,14 @@ namespace BrineLia.SyraRia
 
 
                 alignment = ExtendedNotifyIcon.TaskBarAlignment.Bottom;
-                // Primary screen is the same as the working area!
+                // Screen bounds are the same as the working area!
                 //This means the task bar is hidden!
-                var primaryScreenBounds = screenParams.Bounds;
+                var screenBounds = screenParams.Bounds;
                 // Bounds equal to the working area means no space is reserved for a taskbar, so
                 // the side comes from the cursor: left half Left, upper right Top, lower right
                 // whichever of the bottom or right edge is nearer.
-                if (primaryScreenBounds.Height == screenParams.WorkingArea.Height &&
-                    primaryScreenBounds.Width == screenParams.WorkingArea.Width)
+                if (screenBounds.Height == screenParams.WorkingArea.Height &&
+                    screenBounds.Width == screenParams.WorkingArea.Width)
                 {
                     if (mLocation.X > screenParams.WorkingArea.X + screenParams.WorkingArea.Width / 2) // Check on Vertical Axis
                     {
@@ -198,21 +198,21 @@ namespace BrineLia.SyraRia
                     else
                         alignment = ExtendedNotifyIcon.TaskBarAlignment.Left;
                 }
-                else if (primaryScreenBounds.X == screenParams.WorkingArea.X &&
-                    primaryScreenBounds.Y == screenParams.WorkingArea.Y &&
-                    primaryScreenBounds.Width == screenParams.WorkingArea.Width)
+                else if (screenBounds.X == screenParams.WorkingArea.X &&
+                    screenBounds.Y == screenParams.WorkingArea.Y &&
+                    screenBounds.Width == screenParams.WorkingArea.Width)
                 {
                     // Same origin and width with a smaller height: space is reserved at the
                     // bottom.
                     alignment = ExtendedNotifyIcon.TaskBarAlignment.Bottom;
                 }
-                else if (primaryScreenBounds.X == screenParams.WorkingArea.X &&
-                    primaryScreenBounds.Y == screenParams.WorkingArea.Y)
+                else if (screenBounds.X == screenParams.WorkingArea.X &&
+                    screenBounds.Y == screenParams.WorkingArea.Y)
                 {
                     // Same origin but narrower: reserved on the right.
                     alignment = ExtendedNotifyIcon.TaskBarAlignment.Right;
                 }
-                else if (primaryScreenBounds.X != screenParams.WorkingArea.X)
+                else if (screenBounds.X != screenParams.WorkingArea.X)
                 {
                     // Origin moved right: reserved on the left.
                     alignment = ExtendedNotifyIcon.TaskBarAlignment.Left;

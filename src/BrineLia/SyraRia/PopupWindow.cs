@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Controls;
@@ -27,11 +28,11 @@ namespace BrineLia.SyraRia
             }
         }
 
-        public PopupWindow(UIElement content, bool _show = true, SizeToContent _cszCnt = SizeToContent.Height)
+        public PopupWindow(UIElement content, bool show = true, SizeToContent sizeToContent = SizeToContent.Height)
         {
             ResizeMode = ResizeMode.NoResize;
 
-            SizeToContent = _cszCnt;
+            SizeToContent = sizeToContent;
 
             ShowInTaskbar = false;
             Topmost = true;
@@ -49,9 +50,9 @@ namespace BrineLia.SyraRia
             Content = content;
 
             // Not visible position
-            Top = Left = -2147483648; // Int32.MinValue
+            Top = Left = Int32.MinValue;
 
-            if (_show) 
+            if (show)
             {
                 Show();
             }
@@ -61,13 +62,13 @@ namespace BrineLia.SyraRia
 
         public void SetPosition(System.Drawing.Point location)  
 	    {
-            var _window = (System.Windows.Interop.HwndSource)PresentationSource.FromVisual(this);
+            var hwndSource = (System.Windows.Interop.HwndSource)PresentationSource.FromVisual(this);
             // Before Show there is no window handle, so the call does nothing.
-            if (_window != null)
+            if (hwndSource != null)
             {
                 // Moves the window in screen pixels, bypassing WPF units, asynchronously so the
                 // calling thread does not wait.
-                SetWindowPos(_window.Handle, System.IntPtr.Zero, location.X, location.Y, WindowPosLegacy.Width, WindowPosLegacy.Height, SetWindowPosFlags.ASYNCWINDOWPOS);
+                SetWindowPos(hwndSource.Handle, System.IntPtr.Zero, location.X, location.Y, WindowPosLegacy.Width, WindowPosLegacy.Height, SetWindowPosFlags.ASYNCWINDOWPOS);
             }
         }
     }
