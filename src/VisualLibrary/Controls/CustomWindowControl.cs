@@ -35,7 +35,7 @@ namespace VisualLibrary.Controls
         {
             get
             {
-                return ((object)(this.GetValue(PanelLeftAutoContentProperty)));
+                return this.GetValue(PanelLeftAutoContentProperty);
             }
             set
             {
@@ -60,7 +60,7 @@ namespace VisualLibrary.Controls
         {
             get
             {
-                return ((object)(this.GetValue(PanelCenterStretchContentProperty)));
+                return this.GetValue(PanelCenterStretchContentProperty);
             }
             set
             {
@@ -84,7 +84,7 @@ namespace VisualLibrary.Controls
         {
             get
             {
-                return ((object)(this.GetValue(PanelRightAutoContentProperty)));
+                return this.GetValue(PanelRightAutoContentProperty);
             }
             set
             {
@@ -225,7 +225,7 @@ namespace VisualLibrary.Controls
         {
             get
             {
-                return ((object)(this.GetValue(PanelBtnBackCommandParameterProperty)));
+                return this.GetValue(PanelBtnBackCommandParameterProperty);
             }
             set
             {
@@ -287,7 +287,7 @@ namespace VisualLibrary.Controls
         {
             get
             {
-                return ((object)(this.GetValue(PanelBtnGoCommandParameterProperty)));
+                return this.GetValue(PanelBtnGoCommandParameterProperty);
             }
             set
             {
@@ -449,7 +449,7 @@ namespace VisualLibrary.Controls
         {
             get
             {
-                return ((object)(this.GetValue(PanelCloseCommandParameterProperty)));
+                return this.GetValue(PanelCloseCommandParameterProperty);
             }
             set
             {
@@ -489,7 +489,7 @@ namespace VisualLibrary.Controls
         {
             get
             {
-                return ((object)(this.GetValue(PanelMinimizeCommandParameterProperty)));
+                return this.GetValue(PanelMinimizeCommandParameterProperty);
             }
             set
             {
@@ -529,7 +529,7 @@ namespace VisualLibrary.Controls
         {
             get
             {
-                return ((object)(this.GetValue(PanelMaximizeCommandParameterProperty)));
+                return this.GetValue(PanelMaximizeCommandParameterProperty);
             }
             set
             {

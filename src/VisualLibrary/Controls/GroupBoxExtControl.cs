@@ -128,7 +128,7 @@ namespace VisualLibrary.Controls
         #region Properties
         public object HeaderRightContent
         {
-            get { return (object)GetValue(HeaderRightContentProperty); }
+            get { return GetValue(HeaderRightContentProperty); }
             set { SetValue(HeaderRightContentProperty, value); }
         }
 
@@ -297,10 +297,10 @@ namespace VisualLibrary.Controls
             double right = 0.0;
             double bottom = 0.0;
 
-            double left2 = 0.0;
-            double top2 = 0.0;
-            double right2 = 0.0;
-            double bottom2 = 0.0;
+            double contentLeft = 0.0;
+            double contentTop = 0.0;
+            double contentRight = 0.0;
+            double contentBottom = 0.0;
 
             if (CanWidthResize)
             {
@@ -312,22 +312,22 @@ namespace VisualLibrary.Controls
                 {
                     left = center - BorderThickness.Left/2;
 
-                    left2 = center + 5 - Padding.Left;
+                    contentLeft = center + 5 - Padding.Left;
                     // Padding larger than the needed gap would give a negative margin, so it is
                     // clamped at zero.
-                    if (left2 < 0)
+                    if (contentLeft < 0)
                     {
-                        left2 = 0;
+                        contentLeft = 0;
                     }
                 }
                 if (WidthResizeType == EWidthResizeType.Right || WidthResizeType == EWidthResizeType.All)
                 {
                     right = center - BorderThickness.Right / 2;
 
-                    right2 = center + 5 - Padding.Right;
-                    if (right2 < 0)
+                    contentRight = center + 5 - Padding.Right;
+                    if (contentRight < 0)
                     {
-                        right2 = 0;
+                        contentRight = 0;
                     }
                 }
             }
@@ -340,10 +340,10 @@ namespace VisualLibrary.Controls
                 {
                     top = center - BorderThickness.Top / 2;
 
-                    top2 = center + 5 - Padding.Top;
-                    if (top2 < 0)
+                    contentTop = center + 5 - Padding.Top;
+                    if (contentTop < 0)
                     {
-                        top2 = 0;
+                        contentTop = 0;
                     }
                 }
 
@@ -351,25 +351,25 @@ namespace VisualLibrary.Controls
                 {
                     bottom = center - BorderThickness.Bottom / 2;
 
-                    bottom2 = center + 5 - Padding.Bottom;
-                    if (bottom2 < 0)
+                    contentBottom = center + 5 - Padding.Bottom;
+                    if (contentBottom < 0)
                     {
-                        bottom2 = 0;
+                        contentBottom = 0;
                     }
                 }
             }
 
-            Thickness tmpv = new Thickness(left, top, right, bottom);
+            Thickness margin = new Thickness(left, top, right, bottom);
             // Writes only on a real change, so bound template margins do not cause extra layout
             // passes.
-            if (!Equals(ActualMarginPanel, tmpv))
+            if (!Equals(ActualMarginPanel, margin))
             {
-                SetCurrentValue(GroupBoxExtControl.ActualMarginPanelProperty, tmpv);
+                SetCurrentValue(GroupBoxExtControl.ActualMarginPanelProperty, margin);
             }
-            tmpv = new Thickness(left2, top2, right2, bottom2);
-            if (!Equals(ActualMarginContent, tmpv))
+            margin = new Thickness(contentLeft, contentTop, contentRight, contentBottom);
+            if (!Equals(ActualMarginContent, margin))
             {
-                SetCurrentValue(GroupBoxExtControl.ActualMarginContentProperty, tmpv);
+                SetCurrentValue(GroupBoxExtControl.ActualMarginContentProperty, margin);
             }
         }
         #endregion

@@ -210,7 +210,7 @@ namespace VisualLibrary.Controls
 
 			// Done after base.OnApplyTemplate so the template's ScrollViewer exists; without one,
 			// the scroll flags stay at their last values.
-			scroll = (ScrollViewer)this.Descendants<ScrollViewer>().FirstOrDefault();
+			scroll = this.Descendants<ScrollViewer>().FirstOrDefault();
 			if (scroll != null)
 			{
 				// ScrollableHeight and ScrollableWidth raise no CLR event, so their changes are
@@ -227,8 +227,8 @@ namespace VisualLibrary.Controls
 			// through the descriptor below.
 			SetCurrentValue(SelectedItemsExtProperty, SelectedItems);
 
-			var pd1 = System.ComponentModel.DependencyPropertyDescriptor.FromProperty(ListBox.SelectedItemsProperty, typeof(ListView));
-			pd1.AddValueChanged(this, OnSelectedItemsPropertyChanged);
+			var notifySelectedItems = System.ComponentModel.DependencyPropertyDescriptor.FromProperty(ListBox.SelectedItemsProperty, typeof(ListView));
+			notifySelectedItems.AddValueChanged(this, OnSelectedItemsPropertyChanged);
 
 			SelectionChanged += ListViewControl_SelectionChanged;
 			// Containers may be generated after the selection changed, so first/last are

@@ -76,7 +76,7 @@ namespace VisualLibrary.Controls.DataGridWPF
         {
             if (!isInit && DataGridOwner != null)
             {
-                scroll = DataGridOwner.Descendants<ScrollViewer>().FirstOrDefault() as ScrollViewer;
+                scroll = DataGridOwner.Descendants<ScrollViewer>().FirstOrDefault();
                 if (scroll != null)
                 {
                     isInit = true;

@@ -43,7 +43,7 @@ namespace VisualLibrary.Controls.ListViewDragDrop.ViewElements
         //Источник контекста данных
         public object DataContextSource
         {
-            get { return (object)GetValue(DataContextSourceProperty); }
+            get { return GetValue(DataContextSourceProperty); }
             set { SetValue(DataContextSourceProperty, value); }
         }
         public static readonly DependencyProperty DataContextSourceProperty =
@@ -140,7 +140,7 @@ namespace VisualLibrary.Controls.ListViewDragDrop.ViewElements
                         // not skipped.
                         for (int i = 0; i < DragItemsSource.Count; i++)
                         {
-                            if (!lSource.Contains((object)DragItemsSource[i].itemObject))
+                            if (!lSource.Contains(DragItemsSource[i].itemObject))
                             {
                                 DragItemsSource.RemoveAt(i);
                                 i--;
@@ -184,8 +184,8 @@ namespace VisualLibrary.Controls.ListViewDragDrop.ViewElements
                                 // drag, resize and width settings. Other items fall back to the
                                 // control-wide CanDeleteItems, CanDragedItems, CanResizeItems and
                                 // MinWidthItems values.
-                                var newIitemDD = item as IDragDropItem;
-                                if (newIitemDD != null)
+                                var dragDropItem = item as IDragDropItem;
+                                if (dragDropItem != null)
                                 {
 
                                     newItem.SetBinding(ListViewItemDragDropControl.CanDeleteItemProperty, new Binding("CanDeleteItem") { Source = item, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged, Mode = BindingMode.TwoWay });

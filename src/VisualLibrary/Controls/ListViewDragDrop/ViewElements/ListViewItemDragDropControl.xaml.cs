@@ -190,9 +190,9 @@ namespace VisualLibrary.Controls.ListViewDragDrop.ViewElements
                 storyboardDone = () => result = true;
                 // Animates MaxHeight from the current rendered height to 0 over 0.1 s, for example
                 // 40 to 0, so the item collapses.
-                var myDoubleAnimation = new DoubleAnimation(this.ActualHeight, 0, new Duration(TimeSpan.FromSeconds(0.1)));
-                Storyboard.SetTargetProperty(myDoubleAnimation, new PropertyPath(MaxHeightProperty));
-                storyboard.Children.Add(myDoubleAnimation);
+                var maxHeightAnimation = new DoubleAnimation(this.ActualHeight, 0, new Duration(TimeSpan.FromSeconds(0.1)));
+                Storyboard.SetTargetProperty(maxHeightAnimation, new PropertyPath(MaxHeightProperty));
+                storyboard.Children.Add(maxHeightAnimation);
                 storyboard.Completed += (obj, args) =>
                 {
                     result = true;
@@ -225,9 +225,9 @@ namespace VisualLibrary.Controls.ListViewDragDrop.ViewElements
                 storyboardDone = () => result = true;
                 // The target is Double.MaxValue, so over 0.1 s MaxHeight jumps almost at once past
                 // any real height and the item shows at full size nearly immediately.
-                var myDoubleAnimation = new DoubleAnimation(0, Double.MaxValue, new Duration(TimeSpan.FromSeconds(0.1)));
-                Storyboard.SetTargetProperty(myDoubleAnimation, new PropertyPath(MaxHeightProperty));
-                storyboard.Children.Add(myDoubleAnimation);
+                var maxHeightAnimation = new DoubleAnimation(0, Double.MaxValue, new Duration(TimeSpan.FromSeconds(0.1)));
+                Storyboard.SetTargetProperty(maxHeightAnimation, new PropertyPath(MaxHeightProperty));
+                storyboard.Children.Add(maxHeightAnimation);
                 storyboard.Completed += (obj, args) =>
                 {
                     result = true;
@@ -273,7 +273,7 @@ namespace VisualLibrary.Controls.ListViewDragDrop.ViewElements
                 drawingContext.DrawImage(bitmapImage, new Rect(0, 0, bitmapImage.Width, bitmapImage.Height));
             }
 
-            return new DrawingImage((System.Windows.Media.Drawing)drawingVisual.Drawing);
+            return new DrawingImage(drawingVisual.Drawing);
         }
         
         #region ResizeItem
