@@ -1,11 +1,7 @@
 using System;
 using System.Windows.Forms;
-using MC = System.Windows.Interop.WindowInteropHelper;
-using MW = System.Windows.Window;
-using W2R = Microsoft.WindowsAPICodePack.Dialogs.CommonFileDialogResult;
-using RT = System.Windows.Forms.DialogResult;
-using FD = System.Windows.Forms.FolderBrowserDialog;
-using OFD = Microsoft.WindowsAPICodePack.Dialogs.CommonOpenFileDialog;
+using System.Windows.Interop;
+using Microsoft.WindowsAPICodePack.Dialogs;
 
 namespace VisualLibrary.BrineLia
 {
@@ -15,45 +11,45 @@ namespace VisualLibrary.BrineLia
         /// Shows a folder picker and returns true only on OK. On cancel, path is cleared to an
         /// empty string rather than left as passed in.
         /// </summary>
-        public static bool GetPathDialog(ref string path, MW wndOwner = null)
+        public static bool GetPathDialog(ref string path, System.Windows.Window wndOwner = null)
         {
             bool bRes = false;
 
             // Uses the common file dialog in folder-picker mode where the platform supports it,
             // and falls back to the Windows Forms FolderBrowserDialog otherwise.
-            if (OFD.IsPlatformSupported)
+            if (CommonOpenFileDialog.IsPlatformSupported)
             {
-                OFD fbd = new OFD
+                CommonOpenFileDialog dialog = new CommonOpenFileDialog
                 {
                     IsFolderPicker = true,
                 };
                 if (!string.IsNullOrWhiteSpace(path))
                 {
-                    fbd.InitialDirectory = path;
-                    fbd.DefaultDirectory = path;
+                    dialog.InitialDirectory = path;
+                    dialog.DefaultDirectory = path;
                 }
                 
                 // With no owner window, IntPtr.Zero is passed and the dialog has no parent.
-                if (fbd.ShowDialog(wndOwner != null ? new MC(wndOwner).Handle : IntPtr.Zero) == W2R.Ok)
+                if (dialog.ShowDialog(wndOwner != null ? new WindowInteropHelper(wndOwner).Handle : IntPtr.Zero) == CommonFileDialogResult.Ok)
                 {
-                    path = fbd.FileName;
+                    path = dialog.FileName;
                     bRes = true;
                 }
                 else
                 {
                     path = string.Empty;
                 }
-                fbd.Dispose();
+                dialog.Dispose();
             }
             else
             {
-                FD fbd = new FD();
-                fbd.SelectedPath = path;
+                FolderBrowserDialog dialog = new FolderBrowserDialog();
+                dialog.SelectedPath = path;
 
                 // The classic branch never uses wndOwner.
-                if (fbd.ShowDialog() == RT.OK)
+                if (dialog.ShowDialog() == DialogResult.OK)
                 {
-                    path = fbd.SelectedPath;
+                    path = dialog.SelectedPath;
                     bRes = true;
                 }
                 else
