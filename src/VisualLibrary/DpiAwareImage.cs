@@ -329,17 +329,17 @@ namespace VisualLibrary
 				if (null != source)
 				{
 					// обработка неуничтожаемых картинок
-					HwndSource hwndSourceSource = (source as HwndSource);
+					HwndSource hwndSource = (source as HwndSource);
 					// When the presentation source is not itself an HwndSource, the window is
 					// looked up through its root visual.
-					if (hwndSourceSource == null && source.RootVisual != null)
+					if (hwndSource == null && source.RootVisual != null)
 					{
-						hwndSourceSource = PresentationSource.FromVisual(source.RootVisual) as HwndSource;
+						hwndSource = PresentationSource.FromVisual(source.RootVisual) as HwndSource;
 					}
 
-					if (null != hwndSourceSource)
+					if (null != hwndSource)
 					{
-						_imgHwndSource = hwndSourceSource;
+						_imgHwndSource = hwndSource;
 						_imgHwndSource.AddHook(WndProc);
 					}
 				}

@@ -22,8 +22,8 @@ namespace VisualLibrary.Converters
         {
             if (value is bool)
             {
-                var m1 = new Thickness(0);
-                var m2 = new Thickness(0);
+                var trueMargin = new Thickness(0);
+                var falseMargin = new Thickness(0);
                 if (parameter != null)
                 {
                     // Any of ':', ';', '|' or '&' separates the two margins. The first margin is
@@ -32,11 +32,11 @@ namespace VisualLibrary.Converters
                     // Exactly two parts are required, so a single margin such as "5" throws.
                     if (str.Length != 2)
                         throw new ArgumentException("parameter not correct");
-                    m2 = ParseMargin(str[0]);
-                    m1 = ParseMargin(str[1]);
+                    falseMargin = ParseMargin(str[0]);
+                    trueMargin = ParseMargin(str[1]);
                 }
                 // Without a parameter, both results are zero thickness.
-                return (bool)value ? m1 : m2;
+                return (bool)value ? trueMargin : falseMargin;
             }
             // Non-bool values, null included, throw.
             throw new ArgumentException();

@@ -11,14 +11,14 @@ namespace VisualLibrary.Converters
         {
             // Anything that isn't a bool, null included, passes through as null rather than
             // throwing.
-            bool? xx = value as bool?;
-            return xx.HasValue ? !xx.GetValueOrDefault() : (bool?)null;
+            bool? flag = value as bool?;
+            return flag.HasValue ? !flag.GetValueOrDefault() : (bool?)null;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            bool? xx = value as bool?;
-            return xx.HasValue ? !xx.GetValueOrDefault() : (bool?)null;
+            bool? flag = value as bool?;
+            return flag.HasValue ? !flag.GetValueOrDefault() : (bool?)null;
         }
     }
 }

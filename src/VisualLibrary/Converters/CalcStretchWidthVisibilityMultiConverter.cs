@@ -13,22 +13,22 @@ namespace VisualLibrary.Converters
     {
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
-            double dmax = 0;
+            double threshold = 0;
             if (parameter != null)
             {
                 // A missing or unparsable parameter leaves the threshold 0, so only a negative
                 // remainder hides.
-                double.TryParse(parameter.ToString(), out dmax);
+                double.TryParse(parameter.ToString(), out threshold);
             }
 
-            Visibility ivsb = GetInVisibleState();
+            Visibility visibility = GetInVisibleState();
 
             // With fewer than two values nothing is subtracted, so the result stays invisible.
             if (values.Length >= 2)
             {
                 var doubles = new double[values.Length];
                 bool canCalc = true;
-                double num1 = 0;
+                double remainder = 0;
                 for (int i = 0; i < values.Length; i++)
                 {
                     // values[i].ToString() throws on null; an unparsable value such as UnsetValue
@@ -41,21 +41,21 @@ namespace VisualLibrary.Converters
 
                     if (i == 0)
                     {
-                        num1 = doubles[i];
+                        remainder = doubles[i];
                     }
                     else
                     {
-                        num1 -= doubles[i];
+                        remainder -= doubles[i];
                     }
                 }
 
-                if (canCalc && num1 >= dmax)
+                if (canCalc && remainder >= threshold)
                 {
-                    ivsb = Visibility.Visible;
+                    visibility = Visibility.Visible;
                 }
             }
 
-            return ivsb;
+            return visibility;
         }
 
         public virtual Visibility GetInVisibleState()

@@ -105,84 +105,84 @@ namespace VisualLibrary.Converters
             // Only float, double, decimal, int and string are formatted. Any other type, null, or
             // a blank string is returned unchanged.
             var value = values[0];
-            string temp2 = "";
+            string text = "";
             if (value is float)
             {
-                var temp3 = (float)value;
-                if (float.IsNaN(temp3))
+                var floatValue = (float)value;
+                if (float.IsNaN(floatValue))
                 {
                     // NaN is shown as "-", with no parts split out.
-                    temp2 = "-";
+                    text = "-";
                 }
                 else
-                    temp2 = temp3.ToString(format, fi);
+                    text = floatValue.ToString(format, fi);
             }
             else if (value is double)
             {
-                var temp3 = (double)value;
-                if (double.IsNaN(temp3))
+                var doubleValue = (double)value;
+                if (double.IsNaN(doubleValue))
                 {
-                    temp2 = "-";
+                    text = "-";
                 }
                 else
-                    temp2 = temp3.ToString(format, fi);
+                    text = doubleValue.ToString(format, fi);
             }
             else if (value is decimal)
             {
-                temp2 = ((decimal)value).ToString(format, fi);
+                text = ((decimal)value).ToString(format, fi);
             }
             else if (value is int)
             {
-                temp2 = ((int)value).ToString(format, fi);
+                text = ((int)value).ToString(format, fi);
             }
             else if (value is string)
             {
-                temp2 = (string)value;
+                text = (string)value;
             }
 
-            if (!String.IsNullOrWhiteSpace(temp2))
+            if (!String.IsNullOrWhiteSpace(text))
             {
                 var result = new StringBuilder();
                 if (format.Equals("c", StringComparison.InvariantCultureIgnoreCase))
                 {
                     // If the formatted text has no marker, index is -1, so the left part is
                     // skipped and the right part is the whole text.
-                    var index = temp2.IndexOf("$");
+                    var index = text.IndexOf("$");
                     if ((currency & CurrencyPart.Left) == CurrencyPart.Left && index > 0)
-                        result.Append(temp2.Substring(0, index));
+                        result.Append(text.Substring(0, index));
                     if ((currency & CurrencyPart.Symbol) == CurrencyPart.Symbol)
                         result.Append("$");
-                    if ((currency & CurrencyPart.Right) == CurrencyPart.Right && index + 1 < temp2.Length)
-                        result.Append(temp2.Substring(index + 1));
+                    if ((currency & CurrencyPart.Right) == CurrencyPart.Right && index + 1 < text.Length)
+                        result.Append(text.Substring(index + 1));
 
-                    temp2 = result.ToString();
+                    text = result.ToString();
                     // A second bound value, when not null, replaces the marker as the symbol. For
                     // example, 12.5 with "EUR" and all parts in an en-US culture gives "EUR12.50".
                     if (values.Length > 1 && values[1] != null)
-                        temp2 = temp2.Replace("$", values[1].ToString());
+                        text = text.Replace("$", values[1].ToString());
                     else
-                        temp2 = temp2.Replace("$", currencySymbol);
+                        text = text.Replace("$", currencySymbol);
                 }
                 else
                 {
                     // Splits on the culture's decimal separator. For example, "1,234.50" with only
                     // "numberfractional" gives "50".
-                    var index = temp2.IndexOf(fi.NumberDecimalSeparator);
+                    var index = text.IndexOf(fi.NumberDecimalSeparator);
                     if (index > -1)
                     {
                         if ((number & NumberPart.Whole) == NumberPart.Whole && index > 0)
-                            result.Append(temp2.Substring(0, index));
+                            result.Append(text.Substring(0, index));
                         if ((number & NumberPart.Symbol) == NumberPart.Symbol)
                             result.Append(fi.NumberDecimalSeparator);
-                        if ((number & NumberPart.Fractional) == NumberPart.Fractional && index + 1 < temp2.Length)
-                            result.Append(temp2.Substring(index + 1));
+                        if ((number & NumberPart.Fractional) == NumberPart.Fractional && index + 1 < text.Length)
+                            result.Append(text.Substring(index + 1));
                     }
                     else
                     {
                         // Text without a separator is matched as "whole fraction", such as "3
                         // 1/2", which splits into "3" and "1/2".
                         var match = new Regex("(.+?) (\\d+/\\d+)");
-                        var m = match.Match(temp2);
+                        var m = match.Match(text);
                         if (m.Success)
                         {
                             if ((number & NumberPart.Whole) == NumberPart.Whole)
@@ -197,17 +197,17 @@ namespace VisualLibrary.Converters
                             // With no fraction, the whole text is kept, and when the separator
                             // part is selected a trailing space is added.
                             if ((number & NumberPart.Whole) == NumberPart.Whole)
-                                result.Append(temp2);
+                                result.Append(text);
                             if ((number & NumberPart.Symbol) == NumberPart.Symbol)
                                 result.Append(" ");
                         }
                     }
 
-                    temp2 = result.ToString();
+                    text = result.ToString();
                 }
 
 
-                return temp2;
+                return text;
             }
             return value;
         }

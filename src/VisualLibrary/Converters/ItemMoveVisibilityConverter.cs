@@ -22,17 +22,17 @@ namespace VisualLibrary.Converters
 
             var listviewItem = values.Single(o => o is ListViewItem) as ListViewItem;
 
-            Visibility ivsb = GetInVisibleState();
+            Visibility visibility = GetInVisibleState();
             if ((listviewItem.IsMouseOver || listviewItem.IsSelected))
             {
                 var itemIndex = list.IndexOf(listviewItem.Content);
                 // Content not in the list has index -1, so both buttons show.
                 if ((!isDown && itemIndex != 0) || (isDown && itemIndex != list.Count - 1))
                 {
-                    ivsb = Visibility.Visible;
+                    visibility = Visibility.Visible;
                 }
             }
-            return ivsb;
+            return visibility;
         }
 
         /// <summary>

@@ -9,11 +9,7 @@ namespace VisualLibrary.Converters
 		public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
 			// The value must be a boxed int; any other type throws InvalidCastException.
-			int val = (int)value;
-
-			SolidColorBrush scb = new SolidColorBrush(GetTransitionalColor2(val));
-
-			return scb;
+			return new SolidColorBrush(GetTransitionalColor2((int)value));
 		}
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

@@ -19,8 +19,8 @@ namespace VisualLibrary.Converters
             {
                 if (values.Length >= 3)
                 {
-                    var temp = (string)values[0];
-                    var temp2 = (double)values[1];
+                    var text = (string)values[0];
+                    var availableWidth = (double)values[1];
                     var tb = (TextBlock)values[2];
 
                     double percentage = 0;
@@ -34,8 +34,8 @@ namespace VisualLibrary.Converters
                     for (int i = 3; i < values.Length; i++)
                     {
                         //Margin, ActualWidth
-                        var tmp = (FrameworkElement)(values[i]);
-                        offset += tmp.Margin.Left + tmp.Margin.Right + tmp.ActualWidth;
+                        var element = (FrameworkElement)(values[i]);
+                        offset += element.Margin.Left + element.Margin.Right + element.ActualWidth;
                     }
 
                     var spacer = "";
@@ -44,17 +44,17 @@ namespace VisualLibrary.Converters
                     // the text gets shorter than two characters, the cutting stops.
                     while (true)
                     {
-                        var size = this.MeasureString(temp + spacer, tb);
+                        var size = this.MeasureString(text + spacer, tb);
 
-                        if (size.Width > temp2 - offset && temp.Length >= 2)
-                            temp = temp.Substring(0, temp.Length - 2);
+                        if (size.Width > availableWidth - offset && text.Length >= 2)
+                            text = text.Substring(0, text.Length - 2);
                         else
                             break;
 
                         spacer = "...";
                     }
 
-                    return temp + spacer;
+                    return text + spacer;
                 }
             }
             catch (System.Exception)

@@ -65,8 +65,8 @@ namespace VisualLibrary.Converters
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
             // Always returns four values, whatever number was bound.
-            var temp = (Thickness)value;
-            return new object[] { temp.Left, temp.Top, temp.Right, temp.Bottom };
+            var thickness = (Thickness)value;
+            return new object[] { thickness.Left, thickness.Top, thickness.Right, thickness.Bottom };
         }
     }
 }
