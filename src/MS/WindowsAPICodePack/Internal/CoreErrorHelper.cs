@@ -1,5 +1,3 @@
-using System.Resources;
-
 namespace MS.WindowsAPICodePack.Internal
 {
     internal static class CoreErrorHelper

@@ -1,6 +1,3 @@
-using Microsoft.Win32.SafeHandles;
-using System.Windows.Forms;
-using System.Runtime.Versioning;
 using System.ComponentModel;
 
 namespace Microsoft.WindowsAPICodePack.Dialogs
