@@ -82,10 +82,10 @@ namespace BrineLia.MiveMex
             // grid.
             VirtualMode = true;
             InitDefault();
-            CellPainting += MyDataGridView_CellPainting;
-            RowPostPaint += MyDataGridView_RowPostPaint;
-            RowPrePaint += MyDataGridView_RowPrePaint;
-            Resize += MyDataGridView_Resize;
+            CellPainting += CustomDataGridView_CellPainting;
+            RowPostPaint += CustomDataGridView_RowPostPaint;
+            RowPrePaint += CustomDataGridView_RowPrePaint;
+            Resize += CustomDataGridView_Resize;
         }
 
         public CustomDataGridView(object parentWPFControl, object dataContext)
@@ -172,7 +172,7 @@ namespace BrineLia.MiveMex
             }
         }
 
-        void MyDataGridView_Resize(object sender, EventArgs e)
+        void CustomDataGridView_Resize(object sender, EventArgs e)
         {
             // The column auto-size mode is forced to None once, on the first resize only. Later
             // changes made by callers are kept.
@@ -436,7 +436,7 @@ namespace BrineLia.MiveMex
             }
         }
 
-        private void MyDataGridView_RowPostPaint(object sender, DataGridViewRowPostPaintEventArgs e)
+        private void CustomDataGridView_RowPostPaint(object sender, DataGridViewRowPostPaintEventArgs e)
         {
             if (RowHeadersVisible && IsRowHeaderTextVisible)
             {
@@ -493,7 +493,7 @@ namespace BrineLia.MiveMex
         /// Fills each row with the back brush from the theme, then from the data context, before
         /// any of its cells are painted.
         /// </summary>
-        private void MyDataGridView_RowPrePaint(object sender, DataGridViewRowPrePaintEventArgs e)
+        private void CustomDataGridView_RowPrePaint(object sender, DataGridViewRowPrePaintEventArgs e)
         {
             ICustomDataGridView cdgv = DataContext as ICustomDataGridView;
             if (cdgv == null) cdgv = this;
@@ -517,7 +517,7 @@ namespace BrineLia.MiveMex
             if (!ee.Handled) base.OnScroll(e);
         }
 
-        private void MyDataGridView_CellPainting(object sender, DataGridViewCellPaintingEventArgs e)
+        private void CustomDataGridView_CellPainting(object sender, DataGridViewCellPaintingEventArgs e)
         {
             // A row whose height differs from the template is resized here, and its cell is not
             // custom painted in this pass. The resize causes another paint, in which the cell does
@@ -726,10 +726,10 @@ namespace BrineLia.MiveMex
                 }
                 DataContext = null;
                 ParentWPFControl = null;
-                CellPainting -= MyDataGridView_CellPainting;
-                RowPostPaint -= MyDataGridView_RowPostPaint;
-                RowPrePaint -= MyDataGridView_RowPrePaint;
-                Resize -= MyDataGridView_Resize;
+                CellPainting -= CustomDataGridView_CellPainting;
+                RowPostPaint -= CustomDataGridView_RowPostPaint;
+                RowPrePaint -= CustomDataGridView_RowPrePaint;
+                Resize -= CustomDataGridView_Resize;
             }
             base.Dispose(disposing);
         }

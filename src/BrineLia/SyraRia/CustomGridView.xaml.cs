@@ -582,10 +582,10 @@ namespace BrineLia.SyraRia
             this.CustomDgv.CellMouseDoubleClick += this.CustomDgv_CellMouseDoubleClick;
             this.CustomDgv.KeyDown += this.CustomDgv_KeyDown;
             this.CustomDgv.ColumnHeaderMouseClick += this.CustomDgv_ColumnHeaderMouseClick;
-            this.CustomDgv.DataSourceChanged += new EventHandler(MyDgv_DataSourceChanged);
-            this.CustomDgv.Resize += new EventHandler(MyDgv_Resize);
-            this.CustomDgv.Scroll += new WinForms.ScrollEventHandler(MyDgv_Scroll);
-            this.CustomDgv.MouseWheel += new WinForms.MouseEventHandler(MyDgv_MouseWheel);
+            this.CustomDgv.DataSourceChanged += new EventHandler(CustomDgv_DataSourceChanged);
+            this.CustomDgv.Resize += new EventHandler(CustomDgv_Resize);
+            this.CustomDgv.Scroll += new WinForms.ScrollEventHandler(CustomDgv_Scroll);
+            this.CustomDgv.MouseWheel += new WinForms.MouseEventHandler(CustomDgv_MouseWheel);
             this.CustomDgv.ColumnStateChanged += CustomDgv_ColumnStateChanged;
             this.CustomDgv.ColumnWidthChanged += CustomDgv_ColumnWidthChanged;
             this.CustomDgv.ColumnDisplayIndexChanged += CustomDgv_ColumnDisplayIndexChanged;
@@ -1209,7 +1209,7 @@ namespace BrineLia.SyraRia
             if (!e.Handled)
             {
                 // Lets the grid's own vertical scroll caused by this key update the custom bar;
-                // see MyDgv_Scroll.
+                // see CustomDgv_Scroll.
                 _isApplyVerticalScroll = true;
                 // Left and Right scroll sideways by one SmallChange, clamped to 0..Maximum,
                 // instead of moving the current cell. The reported event type is LargeDecrement or
@@ -1351,7 +1351,7 @@ namespace BrineLia.SyraRia
             }
         }
 
-        private void MyDgv_MouseWheel(object sender, WinForms.MouseEventArgs e)
+        private void CustomDgv_MouseWheel(object sender, WinForms.MouseEventArgs e)
         {
             // Integer arithmetic, multiplied before dividing, so small wheel deltas still count.
             // With 3 scroll lines a notch of 120 gives 3 rows, a delta of 40 gives 1 and a delta
@@ -1372,13 +1372,13 @@ namespace BrineLia.SyraRia
             CustomVerticalScroll_Scroll(sender, new System.Windows.Controls.Primitives.ScrollEventArgs(System.Windows.Controls.Primitives.ScrollEventType.SmallIncrement, (int)newValue));
         }
 
-        private void MyDgv_Resize(object sender, EventArgs e)
+        private void CustomDgv_Resize(object sender, EventArgs e)
         {
             ScrollsReinit();
         }
 
 
-        private void MyDgv_DataSourceChanged(object sender, EventArgs e)
+        private void CustomDgv_DataSourceChanged(object sender, EventArgs e)
         {
             // Order matters. ScrollsReinit first fits Maximum to the new rows. Then the bar value,
             // reset to 0 or kept, is pushed into the grid. ResumeLayout recalculates both bars
@@ -1399,7 +1399,7 @@ namespace BrineLia.SyraRia
             this.ResumeLayout();
 
         }
-        private void MyDgv_Scroll(object sender, WinForms.ScrollEventArgs e)
+        private void CustomDgv_Scroll(object sender, WinForms.ScrollEventArgs e)
         {
             WinForms.DataGridView dgv = sender as WinForms.DataGridView;
             // The custom bar decides the vertical position. A grid-side scroll that disagrees with
@@ -1429,10 +1429,10 @@ namespace BrineLia.SyraRia
         {
             WinForms.DataGridView dgv = sender as WinForms.DataGridView; if (dgv == null) { dgv = CustomDgv; }
             // The grid's Scroll handler is detached while FirstDisplayedScrollingRowIndex is set,
-            // because that assignment raises Scroll again and MyDgv_Scroll would feed the bar
+            // because that assignment raises Scroll again and CustomDgv_Scroll would feed the bar
             // value back into the grid. The handler is reattached after the try block, so it comes
             // back even when the assignment throws.
-            dgv.Scroll -= this.MyDgv_Scroll;
+            dgv.Scroll -= this.CustomDgv_Scroll;
             try
             {
                 // Skipped for an empty grid and when the grid already shows that row, so
@@ -1448,21 +1448,21 @@ namespace BrineLia.SyraRia
                 }
             }
             catch (Exception) { }
-            dgv.Scroll += this.MyDgv_Scroll;
+            dgv.Scroll += this.CustomDgv_Scroll;
         }
         void CustomHorizontalScroll_Scroll(object sender, System.Windows.Controls.Primitives.ScrollEventArgs e)
         {
             WinForms.DataGridView dgv = sender as WinForms.DataGridView; if (dgv == null) { dgv = CustomDgv; }
             // Same detach and reattach as the vertical case, because setting
             // HorizontalScrollingOffset raises the grid's Scroll event too.
-            dgv.Scroll -= this.MyDgv_Scroll;
+            dgv.Scroll -= this.CustomDgv_Scroll;
             try
             {
                 // Bar value to pixels: 2.2 becomes offset 220, and 2.234 rounds to 223.
-                int myNewValue = (int)Math.Round(e.NewValue * 100d);
-                if (dgv.HorizontalScrollingOffset != myNewValue)
+                int newOffset = (int)Math.Round(e.NewValue * 100d);
+                if (dgv.HorizontalScrollingOffset != newOffset)
                 {
-                    dgv.HorizontalScrollingOffset = myNewValue;
+                    dgv.HorizontalScrollingOffset = newOffset;
                     if (this.HorizontalScrolling != null)
                     {
                         this.HorizontalScrolling(this, e);
@@ -1473,7 +1473,7 @@ namespace BrineLia.SyraRia
             {
                 MessageBox.Show(ex.Message);
             }
-            dgv.Scroll += this.MyDgv_Scroll;
+            dgv.Scroll += this.CustomDgv_Scroll;
         }
 
 
@@ -1521,10 +1521,10 @@ namespace BrineLia.SyraRia
             CustomDgv.CellMouseDoubleClick -= this.CustomDgv_CellMouseDoubleClick;
             CustomDgv.KeyDown -= this.CustomDgv_KeyDown;
             CustomDgv.ColumnHeaderMouseClick -= this.CustomDgv_ColumnHeaderMouseClick;
-            CustomDgv.DataSourceChanged -= new EventHandler(MyDgv_DataSourceChanged);
-            CustomDgv.Resize -= new EventHandler(MyDgv_Resize);
-            CustomDgv.Scroll -= new WinForms.ScrollEventHandler(MyDgv_Scroll);
-            CustomDgv.MouseWheel -= new WinForms.MouseEventHandler(MyDgv_MouseWheel);
+            CustomDgv.DataSourceChanged -= new EventHandler(CustomDgv_DataSourceChanged);
+            CustomDgv.Resize -= new EventHandler(CustomDgv_Resize);
+            CustomDgv.Scroll -= new WinForms.ScrollEventHandler(CustomDgv_Scroll);
+            CustomDgv.MouseWheel -= new WinForms.MouseEventHandler(CustomDgv_MouseWheel);
             CustomDgv.ColumnStateChanged -= CustomDgv_ColumnStateChanged;
             CustomDgv.ColumnWidthChanged -= CustomDgv_ColumnWidthChanged;
             CustomDgv.ColumnDisplayIndexChanged -= CustomDgv_ColumnDisplayIndexChanged;
