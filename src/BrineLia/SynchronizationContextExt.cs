@@ -11,7 +11,7 @@ namespace BrineLia
         /// Remembers the context and thread captured at construction, so work can later be
         /// marshalled back to that thread.
         /// </summary>
-        private System.Threading.SynchronizationContext _syncContext { get; set; }
+        private System.Threading.SynchronizationContext _syncContext;
         protected readonly int _syncContextThreadID;
         private volatile bool _isDisposed;
 

@@ -40,9 +40,9 @@ namespace BrineLia
 
             // Only the first element of AlgorithmIdentifier, the OID, is checked. Its parameters
             // are not examined.
-            var idChildren = Asn.ReadAsn1Elements(rootChildren[0].Content).First(); // OID
+            var algorithmOid = Asn.ReadAsn1Elements(rootChildren[0].Content).First();
 
-            if (!KeyFormatter.BufferEqual(KeyFormatter.RsaEncryptionObjectIdentifier, idChildren.Content))
+            if (!KeyFormatter.BufferEqual(KeyFormatter.RsaEncryptionObjectIdentifier, algorithmOid.Content))
             {
                 throw new ArgumentException(); // unexpected object identifier
             }

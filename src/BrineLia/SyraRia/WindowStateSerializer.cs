@@ -73,7 +73,7 @@ namespace BrineLia.SyraRia
         protected bool IsLocations { get; set; }
 
 
-        string GetNameSettings(TypeSettingsName _type)
+        string GetNameSettings(TypeSettingsName type)
         {
             string pre = "";
             if (!string.IsNullOrWhiteSpace(PrefixName))
@@ -81,7 +81,7 @@ namespace BrineLia.SyraRia
                 pre = string.Format("{0}_", PrefixName);
             }
             // Example: prefix "Main" gives "Main_Height"; a null or blank prefix gives "Height".
-            return string.Format("{0}{1}",pre, _type.ToString());
+            return string.Format("{0}{1}",pre, type.ToString());
         }
 
         #endregion Settings name
