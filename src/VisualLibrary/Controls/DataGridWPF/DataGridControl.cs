@@ -409,7 +409,7 @@ namespace VisualLibrary.Controls.DataGridWPF
 
         #endregion
 
-        #region DragDeopImageSource
+        #region DragDropImageSource
 
         public ImageSource DragDropImageSource
         {
