@@ -181,16 +181,16 @@ namespace VisualLibrary.Converters
                     {
                         // Text without a separator is matched as "whole fraction", such as "3
                         // 1/2", which splits into "3" and "1/2".
-                        var match = new Regex("(.+?) (\\d+/\\d+)");
-                        var m = match.Match(text);
-                        if (m.Success)
+                        var fractionPattern = new Regex("(.+?) (\\d+/\\d+)");
+                        var match = fractionPattern.Match(text);
+                        if (match.Success)
                         {
                             if ((number & NumberPart.Whole) == NumberPart.Whole)
-                                result.Append(m.Groups[1].Value.Trim());
+                                result.Append(match.Groups[1].Value.Trim());
                             if ((number & NumberPart.Symbol) == NumberPart.Symbol)
                                 result.Append(" ");
                             if ((number & NumberPart.Fractional) == NumberPart.Fractional)
-                                result.Append(m.Groups[2].Value.Trim());
+                                result.Append(match.Groups[2].Value.Trim());
                         }
                         else
                         {
