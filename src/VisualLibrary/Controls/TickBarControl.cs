@@ -23,18 +23,18 @@ namespace VisualLibrary.Controls
             // end. With width 200, ReservedSpace 10, range 0..100 and TickFrequency 10, the span
             // is 190 px, ticks are 19 px apart and the first one is at x=5.
             double ReservedTopLeft = ReservedSpace * 0.5;
-            double ValueRatio = 0;
+            double tickSpacing = 0;
             if (Size.Width > Size.Height)
             {
                 Size.Width -= ReservedSpace;
-                ValueRatio = Size.Width * TickFrequency / (Maximum - Minimum);
+                tickSpacing = Size.Width * TickFrequency / (Maximum - Minimum);
             }
             else
             {
                 Size.Height -= ReservedSpace;
-                ValueRatio = Size.Height * TickFrequency / (Maximum - Minimum);
+                tickSpacing = Size.Height * TickFrequency / (Maximum - Minimum);
             }
-            int CurrentRatio = 0;
+            int tickIndex = 0;
             // Ticks are counted, not summed, so a fractional frequency such as 0.1 gathers no
             // rounding error; the small margin keeps the last tick of 0.3 / 0.1.
             int steps = (int) ((Maximum - Minimum)/TickFrequency + 1e-9);
@@ -44,7 +44,7 @@ namespace VisualLibrary.Controls
             // tick. LastValuePosition starts past the bar's start so the first label always draws.
             if (Size.Height > Size.Width)
             {
-                CurrentRatio = steps;
+                tickIndex = steps;
                 LastValuePosition = Size.Height + 10;
             }
             for (int step = 0; step <= steps; step++)
@@ -58,7 +58,7 @@ namespace VisualLibrary.Controls
 
                 if (Size.Width > Size.Height)
                 {
-                    position = new Point(ValueRatio * CurrentRatio + ReservedTopLeft - text.Width / 2, 10);
+                    position = new Point(tickSpacing * tickIndex + ReservedTopLeft - text.Width / 2, 10);
                     // A label is drawn only past the end of the previous one plus a 2 px gap.
                     if (position.X > LastValuePosition)
                     {
@@ -66,18 +66,18 @@ namespace VisualLibrary.Controls
                         LastValuePosition = position.X + text.Width + 2;
                     }
                         
-                    CurrentRatio++;
+                    tickIndex++;
                 }
                 else
                 {
-                    position = new Point(10, ValueRatio * CurrentRatio + ReservedTopLeft - text.Height / 2);
+                    position = new Point(10, tickSpacing * tickIndex + ReservedTopLeft - text.Height / 2);
                     if (position.Y < LastValuePosition)
                     {
                         dc.DrawText(text, position);
                         LastValuePosition = position.Y - text.Height - 2;
                     }
                         
-                    CurrentRatio--;
+                    tickIndex--;
                 }
                 
                 
