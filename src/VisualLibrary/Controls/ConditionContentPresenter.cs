@@ -39,10 +39,10 @@ namespace VisualLibrary.Controls
         /// </summary>
         static void ConditionContentPropertyChanged(DependencyObject d,DependencyPropertyChangedEventArgs e)
         {
-            ConditionContentPresenter crtl = d as ConditionContentPresenter;
+            ConditionContentPresenter presenter = d as ConditionContentPresenter;
 
-            if (crtl != null)
-                crtl.UpdateTemplate();
+            if (presenter != null)
+                presenter.UpdateTemplate();
         }
 
         public static readonly DependencyProperty ContentTemplateProperty =
@@ -59,10 +59,10 @@ namespace VisualLibrary.Controls
 
         static void ContentTemplatePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ConditionContentPresenter crtl = d as ConditionContentPresenter;
+            ConditionContentPresenter presenter = d as ConditionContentPresenter;
 
-            if (crtl != null)
-                crtl.UpdateTemplate();
+            if (presenter != null)
+                presenter.UpdateTemplate();
         }
 
      
@@ -79,10 +79,10 @@ namespace VisualLibrary.Controls
 
         static void ContentTemplateSelectorPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ConditionContentPresenter crtl = d as ConditionContentPresenter;
+            ConditionContentPresenter presenter = d as ConditionContentPresenter;
 
-            if (crtl != null)
-                crtl.UpdateTemplate();
+            if (presenter != null)
+                presenter.UpdateTemplate();
         }
 
         /// <summary>
